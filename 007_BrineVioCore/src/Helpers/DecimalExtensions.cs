@@ -9,7 +9,7 @@ namespace BrineVio.Core.Helpers
 		/// NumberStyles.Any lets the comma act as a thousands separator, so "1,5" parses as 15, not
 		/// 1.5.
 		/// </summary>
-		public static bool TryParse(string source, out decimal decimalValue) =>
+		public static bool TryParse(this string source, out decimal decimalValue) =>
 			decimal.TryParse(source, NumberStyles.Any, CultureInfo.InvariantCulture, out decimalValue);
 
 		/// <summary>

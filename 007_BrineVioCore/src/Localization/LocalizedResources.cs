@@ -30,6 +30,10 @@ namespace BrineVio.Core.Localization
             }
         }
 
+        public string UserAuthServiceErrorUnableToConnect => this[LocalizedResourceKey.UserAuthServiceErrorUnableToConnect];
+
+        public string UserAuthServiceErrorNoLicense => this[LocalizedResourceKey.UserAuthServiceErrorNoLicense];
+
         public LocalizedResources(ILocaleAdapter localizeAdapter)
         {
             this._resourceManager = new ResourceManager(ResourceId, typeof(LocalizedResources).GetTypeInfo().Assembly);

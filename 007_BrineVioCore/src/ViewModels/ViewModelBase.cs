@@ -1,4 +1,5 @@
 using System;
+using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -105,6 +106,22 @@ namespace BrineVio.Core.ViewModels
                 foreach (var property in properties)
                 {
                     RaisePropertyChanged(property);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same as the string overload, with the names taken from property expressions such as
+        /// () => this.Text. Value-typed properties arrive wrapped in a conversion to object.
+        /// </summary>
+        protected void RaisePropertiesChanged(params Expression<Func<object>>[] properties)
+        {
+            if (properties != null)
+            {
+                foreach (var property in properties)
+                {
+                    var body = property.Body is UnaryExpression unary ? unary.Operand : property.Body;
+                    RaisePropertyChanged(((MemberExpression)body).Member.Name);
                 }
             }
         }

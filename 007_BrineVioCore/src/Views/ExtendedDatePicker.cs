@@ -38,7 +38,7 @@ namespace BrineVio.Core.Views
         /// </remarks>
         public static readonly BindableProperty HasUnderlineProperty = BindableProperty.Create(nameof(HasUnderline),
          typeof(bool),
-         typeof(ExtendedEntry),
+         typeof(ExtendedDatePicker),
          false);
 
         /// <summary>

@@ -7,11 +7,12 @@ namespace BrineVio.Core.Models.Device
     }
 
     /// <summary>
-    /// The two platforms the app distinguishes.
+    /// The two platforms the app distinguishes, and Unknown for any other.
     /// </summary>
     public enum OSType
     {
         iOS,
-        Android
+        Android,
+        Unknown
     }
 }

@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Sync;
 using BrineVio.Core.Adapters;
-using BrineVio.Core.Database;
 using BrineVio.Core.Helpers;
 using BrineVio.Core.Localization;
 using BrineVio.Core.Models.Azure;
@@ -441,7 +440,7 @@ namespace BrineVio.Core.Services.Azure
                                                         sw.ElapsedMilliseconds);
                 }
 
-                if (tableTypes.Any(t => t == typeof(ProjectDataTableModel)))
+                if (tableTypes.Any(t => t == typeof(ProjectPictureTableModel)))
                 {
                     var projectPictureTable = await _azureService.GetTableAsync<ProjectPictureTableModel>();
                     var filter = _azureFilterFactory.GetAzureFilter(projectPictureTable, filterData);

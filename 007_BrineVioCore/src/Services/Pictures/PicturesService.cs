@@ -179,7 +179,7 @@ namespace BrineVio.Core.Services.Pictures
                         // remains for a later attempt.
                         if (!_connectivity.IsConnected())
                         {
-                            return AzureSyncResult.Failed(_resources["AzureSyncServiceOffline"]);
+                            return AzureSyncResult.Failed(_resources[LocalizedResourceKey.AzureSyncServiceOffline]);
                         }
 
                         // Order is blob, then table row, then local file; a failed blob delete
@@ -187,7 +187,7 @@ namespace BrineVio.Core.Services.Pictures
                         var success = await _blobStorageService.DeleteFileAsync(model);
                         if (!success)
                         {
-                            return AzureSyncResult.Failed(_resources["AzureSyncServiceCannotDeleteImageUnknown"]);
+                            return AzureSyncResult.Failed(_resources[LocalizedResourceKey.AzureSyncServiceCannotDeleteImageUnknown]);
                         }
 
                         await _azureTablesService.InvokeOperationAsync(setDeletedLocallyAsync);

@@ -14,7 +14,7 @@ namespace BrineVio.Core.Services.UserAuth
         /// pickerFunc lets the caller choose one of several strings. The tuple pairs success with a
         /// string.
         /// </summary>
-        Task<(bool, string)> LogInAsync(string login, string password, bool permanentLogin, Func<IEnumerable<string>, Task<string>> pickerFunc);
+        Task<(bool Success, string ErrorMessage)> LogInAsync(string login, string password, bool permanentLogin, Func<IEnumerable<string>, Task<string>> pickerFunc);
 
         Task<bool> LogOutAsync();
     }

@@ -125,7 +125,7 @@ namespace BrineVio.Core.Services.UserAuth
             }
             catch (Exception ex)
             {
-                _log.LogWarning("Cannot execute login request", ex);
+                _log.LogWarning(ex, "Cannot execute login request");
 
                 return (Success: false, ErrorMessage: ex.Message);
             }

@@ -83,7 +83,7 @@ namespace BrineVio.Core.ViewModels.Drawing
         {
             if (ImageSaveInvoker == null)
             {
-                throw new InvalidOperationException("Cannot save a signature image if the \"ImageJpegProvider\" property is not set");
+                throw new InvalidOperationException($"Cannot save a drawing image if the \"{nameof(ImageSaveInvoker)}\" property is not set");
             }
 
             IsBusy = true;

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using MvvmCross.ViewModels;
 using Microsoft.Extensions.Logging;
 using BrineVio.Core.Adapters;
-using BrineVio.Core.Commands;
 using BrineVio.Core.Helpers;
 using BrineVio.Core.Models;
 using BrineVio.Core.Models.Base;

@@ -91,7 +91,7 @@ namespace BrineVio.Core.ViewModels.Signature
             if (SingatureJpegProvider == null)
             {
                 // Thrown before IsBusy is set, so the busy state does not change.
-                throw new InvalidOperationException($"Cannot save a signature image if the \"SingaturePngProvider\" property is not set");
+                throw new InvalidOperationException($"Cannot save a signature image if the \"{nameof(SingatureJpegProvider)}\" property is not set");
             }
 
             IsBusy = true;

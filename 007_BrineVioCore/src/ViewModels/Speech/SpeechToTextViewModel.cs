@@ -6,7 +6,7 @@ using MvvmCross.Navigation;
 using BrineVio.Core.Adapters;
 using BrineVio.Core.Helpers;
 using BrineVio.Core.Services.Speech;
-using BrineVio.Core.Views.PulsatorView;
+using static BrineVio.Core.Views.PulsatorView;
 
 namespace BrineVio.Core.ViewModels.Speech
 {

@@ -1,10 +1,11 @@
 using BrineVio.Core.Helpers;
 using System;
 using System.Globalization;
+using Xamarin.Forms;
 
 namespace BrineVio.Core.Views.ValueConverters
 {
-    public class DecimalToStringConverter
+    public class DecimalToStringConverter : IValueConverter
     {
         /// <summary>
         /// Only decimals are formatted. Null and every other type give an empty string.

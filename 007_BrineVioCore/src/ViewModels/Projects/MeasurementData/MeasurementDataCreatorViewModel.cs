@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Essential.Interfaces;
 using Microsoft.Extensions.Logging;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
@@ -11,7 +10,6 @@ using BrineVio.Core.Helpers;
 using BrineVio.Core.Models.Azure;
 using BrineVio.Core.Models.Base;
 using BrineVio.Core.Models.Projects.MeasurementData;
-using BrineVio.Core.Services.Base;
 using BrineVio.Core.Services.Calculator;
 using BrineVio.Core.ViewModels.Formula;
 using BrineVio.Core.ViewModels.Speech;

@@ -1,12 +1,10 @@
 using System;
 using System.Windows.Input;
-using Essential.Interfaces;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using BrineVio.Core.Adapters;
 using BrineVio.Core.Helpers;
 using BrineVio.Core.Models.Azure;
-using BrineVio.Core.Services.Base;
 using BrineVio.Core.Services.Calculator;
 using BrineVio.Core.ViewModels.Formula;
 using BrineVio.Core.ViewModels.Speech;

@@ -320,8 +320,8 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
             }
 
             // Both children refresh at the same time. Pictures are synced only by the picture view
-            // model, so the data refresh skips its own picture sync.
-            return Task.WhenAll(MeasurementDataViewModel.RefreshAsync(doPreSync, syncPictures: false),
+            // model; the data refresh syncs only the measurement and project data tables.
+            return Task.WhenAll(MeasurementDataViewModel.RefreshAsync(doPreSync),
                                 MeasurementPicturesViewModel.RefreshAsync(doPreSync));
         }
 

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrineVio.Core.Views.Pages.Signature
 {
-	[XamlFilePath("Views/Pages/Signature/SignaturePage.xaml")]
 	public partial class SignaturePage : MvxPopupPage<SignatureViewModel>
 	{
 		public SignaturePage()

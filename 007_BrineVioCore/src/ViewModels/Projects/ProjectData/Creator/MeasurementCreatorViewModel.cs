@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Essential.Interfaces;
 using Microsoft.Extensions.Logging;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using Newtonsoft.Json;
 using BrineVio.Core.Adapters;
-using BrineVio.Core.Logger;
 using BrineVio.Core.Models.Azure;
 using BrineVio.Core.Models.Projects;
-using BrineVio.Core.Services.Base;
 using BrineVio.Core.Services.Projects;
 
 namespace BrineVio.Core.ViewModels.Projects.ProjectData.Creator

@@ -5,9 +5,7 @@ using BrineVio.Core.Helpers;
 using BrineVio.Core.Models.Azure;
 using BrineVio.Core.Models.PDF.Cells;
 using BrineVio.Core.Models.Projects;
-using BrineVio.Core.Services.Images;
 using BrineVio.Core.ViewModels.Projects.MeasurementData;
-using BrineVio.Core.ViewModels.Projects.Photos;
 
 namespace BrineVio.Core.ViewModels.Projects.ProjectData.Items
 {

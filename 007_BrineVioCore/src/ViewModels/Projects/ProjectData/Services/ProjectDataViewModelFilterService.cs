@@ -1,3 +1,4 @@
+using BrineVio.Core.Models.Azure;
 using BrineVio.Core.Models.Projects;
 using BrineVio.Core.ViewModels.Projects.ProjectData.Items;
 using System.Collections.Generic;

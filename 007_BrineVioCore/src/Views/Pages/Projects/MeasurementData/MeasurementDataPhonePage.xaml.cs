@@ -4,10 +4,8 @@ using MvvmCross.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using BrineVio.Core.Services;
 using BrineVio.Core.ViewModels.Projects.MeasurementData;
-using BrineVio.Core.Views.Pages.Extensions;
-using BrineVio.Core.Views.Pages.Projects.CurrentMeasurement;
-using BrineVio.FormsKit.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace BrineVio.Core.Views.Pages.Projects.MeasurementData
 {

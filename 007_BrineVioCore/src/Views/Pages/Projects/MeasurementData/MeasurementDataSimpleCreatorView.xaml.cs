@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BrineVio.Core.Views.Pages.Projects.MeasurementData
 {
-    [XamlFilePath("Views/Pages/Projects/MeasurementData/MeasurementDataSimpleCreatorView.xaml")]
     public partial class MeasurementDataSimpleCreatorView : CreatorViewBase
     {
         public MeasurementDataSimpleCreatorView()

@@ -9,11 +9,8 @@ using BrineVio.Core.Services;
 
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
-using BrineVio.Core.Services.MeasurementData;
 using BrineVio.Core.Views.Pages.Projects;
 using BrineVio.Core.ViewModels.Projects.MeasurementData;
-using BrineVio.Core.Views.Items;
-using BrineVio.Core.Data.Model;
 using Seldenor.FormsKit;
 
 namespace BrineVio.Core.Views.Pages.Projects.MeasurementData

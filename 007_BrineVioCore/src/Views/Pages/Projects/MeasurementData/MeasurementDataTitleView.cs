@@ -1,7 +1,6 @@
 using Seldenor.FormsKit;
 using BrineVio.Core.Helpers;
 using BrineVio.Core.Localization;
-using BrineVio.Core.Resources;
 using BrineVio.Core.ViewModels;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using System;
 using Acr.UserDialogs;
-using Essential.Interfaces;
 using MvvmCross.Forms.Views;
 using Seldenor.FormsKit;
 using BrineVio.Core.ViewModels.Projects.MeasurementData;

@@ -6,6 +6,7 @@ using MvvmCross.Base;
 using Xamarin.Forms;
 
 using Seldenor.FormsKit;
+using Seldenor.FormsKit.ResourceFonts;
 
 using BrineVio.Core.Views.Effects;
 

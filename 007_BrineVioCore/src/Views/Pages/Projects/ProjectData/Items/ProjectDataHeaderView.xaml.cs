@@ -6,5 +6,9 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProjectDataHeaderView : Grid
     {
+        public ProjectDataHeaderView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -5,7 +5,6 @@ using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using BrineVio.Core.ViewModels.Projects.ProjectData.PDF;
-using BrineVio.Core.Views.Base;
 using BrineVio.Core.Views.Effects;
 using BrineVio.Core.Views.ValueConverters;
 using Xamarin.Forms;
@@ -16,6 +15,18 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.PDF
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProjectPdfGeneratorPage : MvxPopupPage<ProjectPdfGeneratorViewModel>
     {
+        // Built by InitializeComponent below; the page has no XAML.
+        private Frame frameContent;
+        private AbsoluteLayout layoutToolbar;
+        private Label title;
+        private Button buttonBack;
+        private Button buttonSave;
+
+        public ProjectPdfGeneratorPage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Builds the popup in code; enabledToColor must be in Resources before the clear icons
         /// that use it are created.
@@ -130,14 +141,14 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.PDF
                 Padding = new Thickness(12, 6, 12, 12)
             };
             gridOptions.SetBinding(VisualElement.IsVisibleProperty, CreateNotBusyBinding());
-            gridOptions.ColumnDefinitions.Add(new ColumnDefinition { Width = GetStaticResource<GridLength>("sizeCheckBox") });
+            gridOptions.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(GetStaticResource<double>("sizeCheckBox")) });
             gridOptions.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1) });
             gridOptions.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            gridOptions.ColumnDefinitions.Add(new ColumnDefinition { Width = GetStaticResource<GridLength>("sizeButtonIcon") });
-            gridOptions.RowDefinitions.Add(new RowDefinition { Height = GetStaticResource<GridLength>("sizeCheckBox") });
+            gridOptions.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(GetStaticResource<double>("sizeButtonIcon")) });
+            gridOptions.RowDefinitions.Add(new RowDefinition { Height = new GridLength(GetStaticResource<double>("sizeCheckBox")) });
             gridOptions.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             gridOptions.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            gridOptions.RowDefinitions.Add(new RowDefinition { Height = GetStaticResource<GridLength>("sizeCheckBox") });
+            gridOptions.RowDefinitions.Add(new RowDefinition { Height = new GridLength(GetStaticResource<double>("sizeCheckBox")) });
 
             gridOptions.Children.Add(CreateCheckBox("DetailsRequested"), 0, 0);
             gridOptions.Children.Add(CreateCheckLabel("Resources[ProjectPdfGeneratorPageLabelDisplayDetails]", "CheckDisplayDetailsCommand"), 2, 4, 0, 1);

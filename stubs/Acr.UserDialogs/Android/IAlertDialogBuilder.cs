@@ -1,0 +1,13 @@
+// Stand-in for Acr.UserDialogs (not served here): a builder of an Android dialog from a config.
+using Android.App;
+using AndroidX.AppCompat.App;
+
+namespace Acr.UserDialogs.Builders
+{
+    public interface IAlertDialogBuilder<in T>
+    {
+        Dialog Build(Activity activity, T config);
+
+        Dialog Build(AppCompatActivity activity, T config);
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for Mindscape.Raygun4Net (not served here): the user that reports are sent for.
+namespace Mindscape.Raygun4Net.Messages
+{
+    public class RaygunIdentifierMessage
+    {
+        public RaygunIdentifierMessage(string user)
+        {
+            Identifier = user;
+        }
+
+        public string Identifier { get; set; }
+        public bool IsAnonymous { get; set; }
+        public string FullName { get; set; }
+    }
+}

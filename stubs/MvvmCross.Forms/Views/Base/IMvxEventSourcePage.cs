@@ -1,0 +1,20 @@
+// Stand-in for MvvmCross.Forms (not served here): the lifecycle events a page raises so MvvmCross
+// can follow it (the project's popup page implements them).
+using System;
+
+namespace MvvmCross.Forms.Views.Base
+{
+    public interface IMvxEventSourceElement
+    {
+        event EventHandler BindingContextChangedCalled;
+
+        event EventHandler ParentSetCalled;
+    }
+
+    public interface IMvxEventSourcePage : IMvxEventSourceElement
+    {
+        event EventHandler AppearingCalled;
+
+        event EventHandler DisappearingCalled;
+    }
+}

@@ -1,0 +1,47 @@
+// Stand-in for Rg.Plugins.Popup (not served here): a Forms page shown above the main page. Only the members
+// the code uses.
+using Rg.Plugins.Popup.Animations;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Pages
+{
+    public class PopupPage : ContentPage
+    {
+        public static readonly BindableProperty AnimationProperty =
+            BindableProperty.Create(nameof(Animation), typeof(IPopupAnimation), typeof(PopupPage),
+                defaultValueCreator: b => new ScaleAnimation());
+
+        public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty =
+            BindableProperty.Create(nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
+
+        public static readonly BindableProperty HasSystemPaddingProperty =
+            BindableProperty.Create(nameof(HasSystemPadding), typeof(bool), typeof(PopupPage), true);
+
+        public static readonly BindableProperty HasKeyboardOffsetProperty =
+            BindableProperty.Create(nameof(HasKeyboardOffset), typeof(bool), typeof(PopupPage), true);
+
+        public IPopupAnimation Animation
+        {
+            get => (IPopupAnimation)GetValue(AnimationProperty);
+            set => SetValue(AnimationProperty, value);
+        }
+
+        public bool CloseWhenBackgroundIsClicked
+        {
+            get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
+            set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
+        }
+
+        public bool HasSystemPadding
+        {
+            get => (bool)GetValue(HasSystemPaddingProperty);
+            set => SetValue(HasSystemPaddingProperty, value);
+        }
+
+        public bool HasKeyboardOffset
+        {
+            get => (bool)GetValue(HasKeyboardOffsetProperty);
+            set => SetValue(HasKeyboardOffsetProperty, value);
+        }
+    }
+}

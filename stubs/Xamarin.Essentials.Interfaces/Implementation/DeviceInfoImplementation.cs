@@ -1,0 +1,39 @@
+// Stand-in for Xamarin.Essentials (not usable here): the stand-in device, an Android phone or tablet
+// (STANDIN_SCREEN) running on this machine, whose name, maker and model are read from the host.
+using System;
+using System.IO;
+using Xamarin.Essentials.Interfaces;
+
+namespace Xamarin.Essentials.Implementation
+{
+    public class DeviceInfoImplementation : IDeviceInfo
+    {
+        static string ReadDmi(string name)
+        {
+            var path = Path.Combine("/sys/class/dmi/id", name);
+            try
+            {
+                var text = File.Exists(path) ? File.ReadAllText(path).Trim() : null;
+                return string.IsNullOrEmpty(text) ? "Unknown" : text;
+            }
+            catch (Exception)
+            {
+                return "Unknown";
+            }
+        }
+
+        public string Model => ReadDmi("product_name");
+        public string Manufacturer => ReadDmi("sys_vendor");
+        public string Name => Environment.MachineName;
+        public string VersionString => Version.ToString();
+        public Version Version => Environment.OSVersion.Version;
+        public DevicePlatform Platform => DevicePlatform.Android;
+
+        public DeviceIdiom Idiom =>
+            string.Equals(Environment.GetEnvironmentVariable("STANDIN_SCREEN"), "tablet", StringComparison.OrdinalIgnoreCase)
+                ? DeviceIdiom.Tablet
+                : DeviceIdiom.Phone;
+
+        public DeviceType DeviceType => DeviceType.Virtual;
+    }
+}

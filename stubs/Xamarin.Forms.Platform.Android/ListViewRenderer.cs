@@ -1,0 +1,305 @@
+// Stand-in for Xamarin.Forms' Android ListView and cell renderers (not usable here): the ListView is an Android
+// ListView inside a SwipeRefreshLayout, fed by an adapter over the list's templated cells; each cell's view
+// comes from the cell renderer registered for it (ViewCellRenderer renders the cell's Forms view). Row taps
+// and pull-to-refresh go back to the element.
+using System;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using AndroidX.SwipeRefreshLayout.Widget;
+using Xamarin.Forms.Internals;
+using AListView = Android.Widget.ListView;
+using AView = Android.Views.View;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class CellRenderer : IRegisterable
+    {
+        static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("AndroidCellRenderer", typeof(CellRenderer), typeof(Cell), null);
+        static readonly BindableProperty NativeViewProperty = BindableProperty.CreateAttached("AndroidCellView", typeof(AView), typeof(Cell), null);
+
+        /// <summary>The native view made for the cell, if any.</summary>
+        public static AView GetNativeView(Cell cell) => (AView)cell.GetValue(NativeViewProperty);
+
+        public AView GetCell(Cell item, AView convertView, ViewGroup parent, Context context)
+        {
+            Cell = item;
+            item.SetValue(RendererProperty, this);
+            item.PropertyChanged -= HandlePropertyChanged;
+            item.PropertyChanged += HandlePropertyChanged;
+
+            AView view = GetCellCore(item, convertView, parent, context);
+            item.SetValue(NativeViewProperty, view);
+            return view;
+        }
+
+        protected Cell Cell { get; private set; }
+
+        protected virtual AView GetCellCore(Cell item, AView convertView, ViewGroup parent, Context context)
+        {
+            var text = new TextView(context) { Text = item.ToString() };
+            return new CellContainer(context, item, text);
+        }
+
+        protected virtual void OnCellPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+        }
+
+        void HandlePropertyChanged(object sender, PropertyChangedEventArgs e) => OnCellPropertyChanged(sender, e);
+
+        internal static CellRenderer RendererFor(Cell cell)
+        {
+            var renderer = (CellRenderer)cell.GetValue(RendererProperty);
+            return renderer ?? Registrar.Registered.GetHandlerForObject<CellRenderer>(cell) ?? new CellRenderer();
+        }
+    }
+
+    public class ViewCellRenderer : CellRenderer
+    {
+        protected override AView GetCellCore(Cell item, AView convertView, ViewGroup parent, Context context)
+        {
+            var cell = (ViewCell)item;
+            View view = cell.View;
+            if (view == null)
+                return new CellContainer(context, item, (AView)null);
+
+            // A cell keeps its renderer while the list lives, so the list shows the same native view again.
+            if (Platform.GetRenderer(view) is IVisualElementRenderer existing && existing.View.Parent is CellContainer container && container.Element == item)
+                return container;
+
+            IVisualElementRenderer renderer = Platform.CreateRendererWithContext(view, context);
+            return new CellContainer(context, item, renderer);
+        }
+    }
+
+    /// <summary>The native row of a cell: lays the cell's Forms view out at the row's width.</summary>
+    public sealed class CellContainer : ViewGroup, INativeElementView
+    {
+        readonly Cell _cell;
+        readonly IVisualElementRenderer _renderer;
+        readonly AView _view;
+
+        internal CellContainer(Context context, Cell cell, AView view) : base(context)
+        {
+            _cell = cell;
+            _view = view;
+            if (view != null)
+                AddView(view);
+        }
+
+        internal CellContainer(Context context, Cell cell, IVisualElementRenderer renderer) : this(context, cell, renderer.View)
+        {
+            _renderer = renderer;
+        }
+
+        public Element Element => _cell;
+
+        public IVisualElementRenderer Renderer => _renderer;
+
+        double RowHeight(double widthDp)
+        {
+            if (_cell.Height > 0)
+                return _cell.Height;
+            if (_cell.Parent is ListView list && !list.HasUnevenRows && list.RowHeight > 0)
+                return list.RowHeight;
+            if (_renderer != null)
+                return _renderer.Element.Measure(widthDp, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request.Height;
+            return -1;
+        }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int width = MeasureSpec.GetSize(widthMeasureSpec);
+            if (MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified)
+                width = Resources.DisplayMetrics.WidthPixels;
+
+            double height = RowHeight(Context.FromPixels(width));
+            int heightPx;
+            if (height >= 0)
+            {
+                heightPx = (int)Context.ToPixels(height);
+            }
+            else
+            {
+                _view?.Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                heightPx = _view?.MeasuredHeight ?? 0;
+            }
+            SetMeasuredDimension(width, heightPx);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            if (_renderer != null)
+            {
+                Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_renderer.Element, new Rectangle(0, 0, Context.FromPixels(r - l), Context.FromPixels(b - t)));
+                _renderer.UpdateLayout();
+            }
+            else if (_view != null)
+            {
+                _view.Measure(MeasureSpec.MakeMeasureSpec(r - l, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(b - t, MeasureSpecMode.Exactly));
+                _view.Layout(0, 0, r - l, b - t);
+            }
+        }
+    }
+
+    public class ListViewRenderer : ViewRenderer<ListView, AListView>
+    {
+        SwipeRefreshLayout _refresh;
+        ListViewAdapter _adapter;
+
+        public ListViewRenderer(Context context) : base(context)
+        {
+            AutoPackage = false;
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+        {
+            base.OnElementChanged(e);
+
+            if (_adapter != null)
+            {
+                _adapter.Dispose();
+                _adapter = null;
+            }
+
+            if (e.NewElement == null)
+                return;
+
+            if (Control == null)
+            {
+                var list = new AListView(Context);
+                list.ItemClick += HandleItemClick;
+                _refresh = new SwipeRefreshLayout(Context);
+                _refresh.Refresh += HandleRefresh;
+                _refresh.AddView(list);
+                SetNativeControl(list, _refresh);
+            }
+
+            _adapter = new ListViewAdapter(Context, Element);
+            Control.Adapter = _adapter;
+            UpdateIsRefreshing();
+            UpdatePullToRefresh();
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+
+            if (Control == null)
+                return;
+
+            if (e.PropertyName == ListView.IsRefreshingProperty.PropertyName)
+                UpdateIsRefreshing();
+            else if (e.PropertyName == ListView.IsPullToRefreshEnabledProperty.PropertyName || e.PropertyName == "RefreshAllowed")
+                UpdatePullToRefresh();
+            else if (e.PropertyName == ListView.HasUnevenRowsProperty.PropertyName || e.PropertyName == ListView.RowHeightProperty.PropertyName)
+                _adapter?.NotifyDataSetChanged();
+        }
+
+        void UpdateIsRefreshing()
+        {
+            _refresh.Refreshing = Element.IsRefreshing;
+        }
+
+        void UpdatePullToRefresh()
+        {
+            _refresh.Enabled = Element.IsPullToRefreshEnabled && ((IListViewController)Element).RefreshAllowed;
+        }
+
+        void HandleRefresh(object sender, EventArgs e)
+        {
+            if (Element == null)
+                return;
+            ((IElementController)Element).SetValueFromRenderer(ListView.IsRefreshingProperty, true);
+            ((IListViewController)Element).SendRefreshing();
+        }
+
+        void HandleItemClick(object sender, AdapterView.ItemClickEventArgs e)
+        {
+            _adapter?.OnItemClick(e.Position);
+        }
+
+        public override SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint)
+        {
+            // A list takes the space it is given; its rows scroll.
+            return new SizeRequest(new Size(Context.ToPixels(40), Context.ToPixels(40)), new Size(Context.ToPixels(40), Context.ToPixels(40)));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (_adapter != null)
+                {
+                    _adapter.Dispose();
+                    _adapter = null;
+                }
+                if (Control != null)
+                    Control.ItemClick -= HandleItemClick;
+                if (_refresh != null)
+                    _refresh.Refresh -= HandleRefresh;
+            }
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>The rows of a Forms ListView: its templated cells.</summary>
+    sealed class ListViewAdapter : BaseAdapter
+    {
+        readonly Context _context;
+        readonly ListView _element;
+        readonly ITemplatedItemsList<Cell> _items;
+        bool _disposed;
+
+        public ListViewAdapter(Context context, ListView element)
+        {
+            _context = context;
+            _element = element;
+            _items = ((ITemplatedItemsView<Cell>)element).TemplatedItems;
+            _items.CollectionChanged += HandleCollectionChanged;
+        }
+
+        void HandleCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (!_disposed)
+                NotifyDataSetChanged();
+        }
+
+        public override int Count => _items.Count;
+
+        public override Java.Lang.Object GetItem(int position) => null;
+
+        public override long GetItemId(int position) => position;
+
+        public override bool IsEnabled(int position) => _items[position].IsEnabled;
+
+        public override AView GetView(int position, AView convertView, ViewGroup parent)
+        {
+            Cell cell = _items[position];
+            if (cell.Parent == null)
+                cell.Parent = _element;
+            AView cellView = CellRenderer.RendererFor(cell).GetCell(cell, convertView, parent, _context);
+            ((ICellController)cell).SendAppearing();
+            return cellView;
+        }
+
+        public void OnItemClick(int position)
+        {
+            if (position < 0 || position >= _items.Count || !_items[position].IsEnabled)
+                return;
+            ((IListViewController)_element).NotifyRowTapped(position, _items[position]);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && !_disposed)
+            {
+                _disposed = true;
+                _items.CollectionChanged -= HandleCollectionChanged;
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
