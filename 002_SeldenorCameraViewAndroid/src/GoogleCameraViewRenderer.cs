@@ -15,6 +15,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Math = System.Math;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Seldenor.CameraView.Core.CameraView), typeof(Seldenor.CameraView.Android.GoogleCameraViewRenderer))]
+
 namespace Seldenor.CameraView.Android
 {
     using CameraView = Com.Google.Android.Cameraview.CameraView;

@@ -10,6 +10,8 @@ using Seldenor.PdfView.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Seldenor.PdfView.Core.PdfView), typeof(Seldenor.PdfView.Android.PdfViewRenderer))]
+
 namespace Seldenor.PdfView.Android
 {
     public class PdfViewRenderer : ViewRenderer<Core.PdfView, Pdfium.Viewer.PDFView>, IOnLoadCompleteListener, IOnErrorListener, IOnPageErrorListener

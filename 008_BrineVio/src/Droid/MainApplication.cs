@@ -45,6 +45,7 @@ namespace BrineVio.Droid
 		{
 			base.OnCreate();
 			InitRaygun();
+			InitAzureClient();
 			InitAcrDialogs();
 			InitFFImageLoading();
 			InitEssentials();

@@ -5,6 +5,67 @@ namespace BrineVio.Droid {
 	
 	public partial class Resource {
 		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7f080000
+			public const int cloud = 2131230720;
+			
+			static Drawable() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			// aapt resource value: 0x7f0d0000
+			public const int GridViewHorizontalRecyclerView = 2131558400;
+			
+			// aapt resource value: 0x7f0d0001
+			public const int GridViewVerticalRecyclerView = 2131558401;
+			
+			// aapt resource value: 0x7f0d0002
+			public const int Tabbar = 2131558402;
+			
+			// aapt resource value: 0x7f0d0003
+			public const int Toolbar = 2131558403;
+			
+			static Layout() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
+		public partial class Mipmap {
+			
+			// aapt resource value: 0x7f0e0000
+			public const int icon = 2131623936;
+			
+			static Mipmap() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Mipmap() {
+			}
+		}
+		
+		public partial class Style {
+			
+			// aapt resource value: 0x7f150000
+			public const int AppTheme = 2132082688;
+			
+			static Style() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style() {
+			}
+		}
+		
 		public partial class Styleable {
 			
 			private Styleable() {

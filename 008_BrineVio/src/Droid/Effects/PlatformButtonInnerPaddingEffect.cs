@@ -1,3 +1,6 @@
+[assembly: Xamarin.Forms.ResolutionGroupName("BrineVio")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(BrineVio.Droid.Effects.PlatformButtonInnerPaddingEffect), "ButtonInnerPaddingEffect")]
+
 namespace BrineVio.Droid.Effects
 {
     using System.Linq;

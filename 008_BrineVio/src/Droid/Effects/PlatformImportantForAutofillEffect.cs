@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportEffect(typeof(BrineVio.Droid.Effects.PlatformImportantForAutofillEffect), "ImportantForAutofillEffect")]
+
 namespace BrineVio.Droid.Effects
 {
     using System.Linq;

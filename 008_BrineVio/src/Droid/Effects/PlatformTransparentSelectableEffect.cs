@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportEffect(typeof(BrineVio.Droid.Effects.PlatformTransparentSelectableEffect), "TransparentSelectableEffect")]
+
 namespace BrineVio.Droid.Effects
 {
     using System;
@@ -37,7 +39,7 @@ namespace BrineVio.Droid.Effects
 
         protected override void OnElementPropertyChanged(PropertyChangedEventArgs args)
         {
-            if (args.PropertyName == "PropertyName")
+            if (args.PropertyName == SelectableEffect.IsClickableProperty.PropertyName)
             {
                 UpdateBackground();
             }

@@ -9,6 +9,8 @@ using BrineVio.Core.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.ExtendedDatePicker), typeof(BrineVio.Droid.Renderers.ExtendedDatePickerRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]

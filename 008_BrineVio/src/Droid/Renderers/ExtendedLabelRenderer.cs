@@ -8,6 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using FormLabel = Xamarin.Forms.Label;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.ExtendedLabel), typeof(BrineVio.Droid.Renderers.ExtendedLabelRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]

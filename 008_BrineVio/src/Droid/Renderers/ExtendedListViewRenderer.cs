@@ -7,6 +7,8 @@ using BrineVio.Core.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.ExtendedListView), typeof(BrineVio.Droid.Renderers.ExtendedListViewRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]

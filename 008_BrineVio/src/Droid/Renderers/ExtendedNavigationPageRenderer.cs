@@ -10,6 +10,8 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.NavigationPage), typeof(BrineVio.Droid.Renderers.ExtendedNavigationPageRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
 	[Preserve(AllMembers = true)]

@@ -4,6 +4,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using MvvmCross;
 
+[assembly: Xamarin.Forms.ExportCell(typeof(BrineVio.Core.Views.ExtendedViewCell), typeof(BrineVio.Droid.Renderers.ExtendedViewCellRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]

@@ -16,6 +16,8 @@ using Application = Xamarin.Forms.Application;
 using Color = Android.Graphics.Color;
 using Label = Xamarin.Forms.Label;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.Pages.Projects.MeasurementData.MeasurementDataTitleView), typeof(BrineVio.Droid.Renderers.MeasurementDataTitleViewRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]
@@ -85,7 +87,8 @@ namespace BrineVio.Droid.Renderers
                 e.PropertyName == MeasurementDataTitleView.TextProperty.PropertyName ||
                 e.PropertyName == MeasurementDataTitleView.EinHProperty.PropertyName ||
                 e.PropertyName == MeasurementDataTitleView.SollProperty.PropertyName ||
-                e.PropertyName == MeasurementDataTitleView.CurrentSumProperty.PropertyName)
+                e.PropertyName == MeasurementDataTitleView.CurrentSumProperty.PropertyName ||
+                e.PropertyName == MeasurementDataTitleView.GliederungsProperty.PropertyName)
             {
                 UpdateTitle();
             }

@@ -11,6 +11,8 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using BrineVio.Core.ViewModels;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.MvxPopupPage), typeof(BrineVio.Droid.Renderers.MvxPopupPageRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]

@@ -12,6 +12,8 @@ using BrineVio.Core.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.TabsView), typeof(BrineVio.Droid.Renderers.TabsViewRenderer))]
+
 namespace BrineVio.Droid.Renderers
 {
     [Preserve(AllMembers = true)]
@@ -85,6 +87,9 @@ namespace BrineVio.Droid.Renderers
                     }
                 }
             }
+
+            // The menu was rebuilt, so the selection is set again on the new items.
+            UpdateSelectedItem();
         }
 
         private void UpdateTextColor()

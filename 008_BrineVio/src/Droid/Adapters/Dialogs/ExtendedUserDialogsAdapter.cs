@@ -6,8 +6,6 @@ using AndroidX.AppCompat.App;
 using MvvmCross;
 using BrineVio.Core.Adapters;
 using BrineVio.Core.Models.Dialogs;
-using ConfirmConfig = BrineVio.Core.Models.Dialogs.ConfirmConfig;
-using ProgressDialogConfig = BrineVio.Core.Models.Dialogs.ProgressDialogConfig;
 
 namespace BrineVio.Droid.Adapters.Dialogs
 {
@@ -31,7 +29,7 @@ namespace BrineVio.Droid.Adapters.Dialogs
 
             // The dialog's chosen action string becomes the task result; TrySetResult makes a late
             // action after cancellation harmless.
-            config.OnExtendedAction = tcs.TrySetResult;
+            config.OnExtendedAction = result => tcs.TrySetResult(result);
             var disp = Confirm(config);
             // Cancelling closes the dialog and cancels the task; the registration is disposed once
             // the task finishes.

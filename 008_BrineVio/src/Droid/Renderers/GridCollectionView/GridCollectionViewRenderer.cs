@@ -1,5 +1,7 @@
 using System;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BrineVio.Core.Views.GridCollectionView), typeof(BrineVio.Droid.Renderers.GridCollectionView.GridCollectionViewRenderer))]
+
 namespace BrineVio.Droid.Renderers.GridCollectionView
 {
     using System.Collections;
