@@ -127,7 +127,7 @@ namespace Android.App
             Intent = intent;
             AttachBaseContext(application);
             var label = (ActivityAttribute)Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute));
-            _title = label?.Label;
+            _title = ResourceTable.ResolveText(GetType().Assembly, label?.Label);
         }
 
         public Application Application { get; private set; }

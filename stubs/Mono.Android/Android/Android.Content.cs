@@ -233,7 +233,6 @@ namespace Android.Content.Res
     [Register("android/content/res/Resources", DoNotGenerateAcw = true)]
     public class Resources : Java.Lang.Object
     {
-        static readonly Dictionary<int, string> _strings = new Dictionary<int, string>();
         static readonly Dictionary<int, int> _dimensions = new Dictionary<int, int>();
         static readonly Dictionary<string, int> _identifiers = new Dictionary<string, int>();
 
@@ -256,13 +255,6 @@ namespace Android.Content.Res
         public AssetManager Assets { get; }
         public DisplayMetrics DisplayMetrics { get; }
         public Configuration Configuration { get; }
-
-        /// <summary>Gives a string resource its text (the app's strings.xml values).</summary>
-        public static void AddString(int id, string text)
-        {
-            lock (_strings)
-                _strings[id] = text;
-        }
 
         /// <summary>Gives a named resource ("type/name" of a package) its id, for GetIdentifier.</summary>
         public static void AddIdentifier(string name, string defType, string defPackage, int id)
@@ -293,15 +285,8 @@ namespace Android.Content.Res
                 _dimensions[id] = dp;
         }
 
-        public string GetString(int id)
-        {
-            lock (_strings)
-            {
-                if (_strings.TryGetValue(id, out var text))
-                    return text;
-            }
-            throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
-        }
+        /// <summary>The text of a string resource: the app's values/strings.xml entry the id's Resource.String field names.</summary>
+        public string GetString(int id) => ResourceTable.GetString(id);
 
         public int GetIdentifier(string name, string defType, string defPackage)
         {

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Views (Android is not available here): touch and key events, the view tree
-// observer, layout inflation from layouts registered in code, gestures, windows and the stand-in display.
+// observer, layout inflation from the app's layout XML, gestures, windows and the stand-in display.
 // Only the members the code uses.
 using System;
 using System.Collections.Generic;
@@ -177,12 +177,10 @@ namespace Android.Views
         }
     }
 
-    /// <summary>Makes views from layout ids. There are no layout XML files here: a layout is registered as code.</summary>
+    /// <summary>Makes views from layout ids: the layout XML the app packs (see ResourceTable).</summary>
     [Register("android/view/LayoutInflater", DoNotGenerateAcw = true)]
     public class LayoutInflater : Java.Lang.Object
     {
-        static readonly Dictionary<int, Func<Context, View>> _layouts = new Dictionary<int, Func<Context, View>>();
-
         protected LayoutInflater(Context context)
         {
             Context = context;
@@ -190,26 +188,13 @@ namespace Android.Views
 
         public Context Context { get; }
 
-        /// <summary>Registers the view tree a layout id inflates to (built in code).</summary>
-        public static void AddLayout(int layoutId, Func<Context, View> factory)
-        {
-            lock (_layouts)
-                _layouts[layoutId] = factory;
-        }
-
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            Func<Context, View> factory;
-            lock (_layouts)
-            {
-                if (!_layouts.TryGetValue(resource, out factory))
-                    throw new Resources.NotFoundException("Resource ID #0x" + resource.ToString("x"));
-            }
-            var view = factory(Context);
+            var view = ResourceTable.Inflate(Context, resource, root);
             if (root != null && attachToRoot)
             {
                 root.AddView(view);
