@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -38,10 +39,9 @@ namespace Servers
                 var wavFile = Path.GetTempFileName();
                 try
                 {
-                    using (var file = File.Create(wavFile))
-                    {
-                        await request.Body.CopyToAsync(file);
-                    }
+                    var body = new MemoryStream();
+                    await request.Body.CopyToAsync(body);
+                    File.WriteAllBytes(wavFile, ToMono16k(body.ToArray()));
                     var text = Recognize(wavFile);
                     return Results.Json(string.IsNullOrWhiteSpace(text)
                         ? new JsonObject { ["RecognitionStatus"] = "NoMatch", ["Offset"] = 0, ["Duration"] = 0 }
@@ -52,6 +52,56 @@ namespace Servers
                     File.Delete(wavFile);
                 }
             });
+        }
+
+        /// <summary>
+        /// The recogniser takes 16 kHz mono: a 16-bit PCM WAV of another rate or channel count is mixed down
+        /// and resampled first, as its header says.
+        /// </summary>
+        private static byte[] ToMono16k(byte[] wav)
+        {
+            int channels = 1, rate = 16000, at = 12;
+            while (at + 8 <= wav.Length)
+            {
+                var id = Encoding.ASCII.GetString(wav, at, 4);
+                int size = BitConverter.ToInt32(wav, at + 4);
+                if (id == "fmt ")
+                {
+                    channels = BitConverter.ToInt16(wav, at + 10);
+                    rate = BitConverter.ToInt32(wav, at + 12);
+                }
+                else if (id == "data")
+                {
+                    int frames = Math.Min(size, wav.Length - at - 8) / (2 * channels);
+                    int count = (int)((long)frames * 16000 / rate);
+                    var output = new MemoryStream();
+                    var writer = new BinaryWriter(output);
+                    writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+                    writer.Write(36 + count * 2);
+                    writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                    writer.Write(16);
+                    writer.Write((short)1);
+                    writer.Write((short)1);
+                    writer.Write(16000);
+                    writer.Write(32000);
+                    writer.Write((short)2);
+                    writer.Write((short)16);
+                    writer.Write(Encoding.ASCII.GetBytes("data"));
+                    writer.Write(count * 2);
+                    for (int i = 0; i < count; i++)
+                    {
+                        int frame = (int)((long)i * rate / 16000), sum = 0;
+                        for (int c = 0; c < channels; c++)
+                        {
+                            sum += BitConverter.ToInt16(wav, at + 8 + (frame * channels + c) * 2);
+                        }
+                        writer.Write((short)(sum / channels));
+                    }
+                    return output.ToArray();
+                }
+                at += 8 + size + (size & 1);
+            }
+            return wav;
         }
 
         private static string Recognize(string wavFile)

@@ -59,7 +59,7 @@ namespace BrineVio.Core.AResources.Constants
         /// <summary>
         /// Issues the bearer token the recognition requests carry.
         /// </summary>
-        public const string SpeechAuthenticationTokenEndpoint = "https://westeurope.api.cognitive.microsoft.com/sts/v1.0/issueToken";
+        public const string SpeechAuthenticationTokenEndpoint = "https://westeurope.api.cognitive.microsoft.com/sts/v1.0";
 
         /// <summary>
         /// Base of the recognition requests; the service appends the conversation path.

@@ -64,11 +64,11 @@ namespace BrineVio.Core.ViewModels.UserAuth
         }
 
         /// <summary>
-        /// Only the setter is overridden and the getter comes from the base. IsLoginEnabled is
-        /// raised because it also reads IsBusy.
+        /// IsLoginEnabled is raised because it also reads IsBusy.
         /// </summary>
         public override bool IsBusy
         {
+            get => base.IsBusy;
             set
             {
                 base.IsBusy = value;
