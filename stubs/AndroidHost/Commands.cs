@@ -1,13 +1,17 @@
 // Stand-in for the phone's touch screen and keys (Android is not available here): the typed commands become
 // touches on the native views of the numbered lines (through the activity's or dialog's window, as Android
-// delivers them), text typed into an EditText with its keyboard action, dialog choices and the back key.
+// delivers them), text typed into an EditText with its keyboard action, dialog choices, the back key and the
+// device turned (rotate).
 // A command the user gets wrong prints a short message.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Android.App;
+using Android.Content.PM;
 using Android.OS;
+using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
@@ -17,7 +21,7 @@ namespace AndroidHost
 {
     sealed class Commands
     {
-        public const string Help = "commands: tap N, type N text, select N, toggle N, draw N x,y x,y ..., choose N, back, show, wait S, quit";
+        public const string Help = "commands: tap N, type N text, select N, toggle N, draw N x,y x,y ..., choose N, back, rotate, show, wait S, quit";
 
         readonly Activity _activity;
         readonly Screen _screen;
@@ -42,6 +46,8 @@ namespace AndroidHost
                 case "back":
                     Back();
                     return true;
+                case "rotate":
+                    return Rotate();
                 case "wait":
                     if (words.Length < 2 || !double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds) || seconds < 0)
                         return Fail("wait needs seconds, e.g. wait 2");
@@ -147,6 +153,27 @@ namespace AndroidHost
                 top.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
             else
                 _activity.OnBackPressed();
+        }
+
+        /// <summary>
+        /// The user turns the device: the screen's width and height swap and its orientation changes; the
+        /// application hears of it, the activity too if its ConfigurationChanges attribute takes the change
+        /// (else Android would make the activity anew, which this stand-in does not), and the window is laid
+        /// out again at the new size.
+        /// </summary>
+        bool Rotate()
+        {
+            ConfigChanges handled = _activity.GetType().GetCustomAttribute<ActivityAttribute>()?.ConfigurationChanges ?? 0;
+            if ((handled & (ConfigChanges.Orientation | ConfigChanges.ScreenSize)) != (ConfigChanges.Orientation | ConfigChanges.ScreenSize))
+                return Fail("the activity does not take orientation changes itself (ConfigurationChanges); Android would make it anew");
+            DisplayMetrics metrics = _activity.Resources.DisplayMetrics;
+            (metrics.WidthPixels, metrics.HeightPixels) = (metrics.HeightPixels, metrics.WidthPixels);
+            Android.Content.Res.Configuration configuration = _activity.Resources.Configuration;
+            configuration.Orientation = metrics.HeightPixels >= metrics.WidthPixels ? Android.Content.Res.Orientation.Portrait : Android.Content.Res.Orientation.Landscape;
+            _activity.Application.OnConfigurationChanged(configuration);
+            _activity.OnConfigurationChanged(configuration);
+            _activity.Window.PerformLayout();
+            return true;
         }
 
         /// <summary>A list scrolls so that the row can be touched.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen (Android is not available here): prints what the activity's window and the
 // open dialogs show, as numbered lines read from the native views the renderers made (labels, entries,
-// buttons, switches and check boxes, list and collection rows, the app bar and its items, popups, toasts),
+// buttons, switches and check boxes, list and collection rows (a list's header and footer as what they hold;
+// once a list is scrolled, its first row in view is marked), the app bar and its items, popups, toasts),
 // and what the stand-in devices did (intents started, notifications posted). The numbers are what the
 // commands (Commands.cs) refer to.
 using System;
@@ -154,12 +155,24 @@ namespace AndroidHost
                     var list = (ViewGroup)view;
                     Heading(indent + "list" + (list.Parent is SwipeRefreshLayout refresh && refresh.Refreshing ? " (refreshing)" : "")
                         + (list.ChildCount == 0 ? ": empty" : ":"));
+                    int headers = (list as Android.Widget.ListView)?.HeaderViewsCount ?? 0;
+                    int footers = (list as Android.Widget.ListView)?.FooterViewsCount ?? 0;
+                    bool top = list.ScrollY > 0;
                     for (int i = 0; i < list.ChildCount; i++)
                     {
                         AView row = list.GetChildAt(i);
                         if (row.Visibility != ViewStates.Visible)
                             continue;
-                        Add(indent + "  ", "row: " + string.Join(" | ", Texts(row, false)), "row", row);
+                        if (i < headers || i >= list.ChildCount - footers)
+                        {
+                            // A list's header or footer shows what it holds, not a row to select.
+                            Walk(row, indent + "  ");
+                            continue;
+                        }
+                        // Scrolled down, the first row in view is marked.
+                        string inView = top && row.Bottom > list.ScrollY ? " (top of view)" : "";
+                        top &= inView == "";
+                        Add(indent + "  ", "row: " + string.Join(" | ", Texts(row, false)) + inView, "row", row);
                         if (row is ViewGroup cells)
                             WalkInputs(cells, indent + "    ");
                     }
@@ -195,7 +208,8 @@ namespace AndroidHost
                 AView child = group.GetChildAt(i);
                 if (child.Visibility != ViewStates.Visible)
                     continue;
-                if (child is Android.Widget.Button || child is EditText || child is AdapterView || child is RecyclerView || (child is ViewGroup && child.Clickable))
+                if (child is Android.Widget.Button || child is EditText || child is AdapterView || child is RecyclerView || (child is ViewGroup && child.Clickable)
+                    || (child is TextView && child.Clickable))
                     Walk(child, indent);
                 else if (child is ViewGroup inner)
                     WalkInputs(inner, indent);

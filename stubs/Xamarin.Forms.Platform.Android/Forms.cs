@@ -1,13 +1,14 @@
 // Stand-in for Xamarin.Forms' Android start-up (not usable here): Forms.Init gives Xamarin.Forms its platform
 // services (RuntimePlatform "Android", main-thread dispatch and timers on StandInLooper.Main, named sizes,
 // system styles, device info and idiom from the stand-in screen) and registers the renderers, cells, image
-// handlers and effects that the loaded assemblies export.
+// handlers and effects that the loaded assemblies export; Application.Properties are kept in the app's files folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -53,6 +54,7 @@ namespace Xamarin.Forms.Platform.Android
             Device.SetFlowDirection(FlowDirection.LeftToRight);
 
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
+            DependencyService.Register<IDeserializer, Deserializer>();
 
             if (resourceAssembly != null)
                 Registrar.ExtraAssemblies = new[] { resourceAssembly };
@@ -290,6 +292,29 @@ namespace Xamarin.Forms.Platform.Android
             SendSignals(_clock.ElapsedMilliseconds);
             if (_enabled)
                 StandInLooper.Main.PostDelayed(_tick, Frame);
+        }
+    }
+
+    /// <summary>Application.Properties, kept as Android keeps them: a file in the app's own files folder.</summary>
+    public class Deserializer : IDeserializer
+    {
+        static string PropertyStore => Path.Combine((Forms.Context ?? global::Android.App.Application.Context).FilesDir.AbsolutePath, "PropertyStore.forms");
+
+        static readonly DataContractSerializer s_serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
+
+        public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+        {
+            if (!File.Exists(PropertyStore))
+                return Task.FromResult<IDictionary<string, object>>(null);
+            using (FileStream stream = File.OpenRead(PropertyStore))
+                return Task.FromResult<IDictionary<string, object>>((Dictionary<string, object>)s_serializer.ReadObject(stream));
+        }
+
+        public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+        {
+            using (FileStream stream = File.Create(PropertyStore))
+                s_serializer.WriteObject(stream, new Dictionary<string, object>(properties));
+            return Task.CompletedTask;
         }
     }
 

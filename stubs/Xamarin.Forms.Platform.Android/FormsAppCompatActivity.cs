@@ -113,6 +113,7 @@ namespace Xamarin.Forms.Platform.Android
         public override void OnConfigurationChanged(Configuration newConfig)
         {
             base.OnConfigurationChanged(newConfig);
+            Device.Info.CurrentOrientation = newConfig.Orientation == Orientation.Landscape ? Internals.DeviceOrientation.Landscape : Internals.DeviceOrientation.Portrait;
             _platform?.View.RequestLayout();
         }
 

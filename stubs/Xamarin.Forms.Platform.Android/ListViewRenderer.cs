@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Forms' Android ListView and cell renderers (not usable here): the ListView is an Android
 // ListView inside a SwipeRefreshLayout, fed by an adapter over the list's templated cells; each cell's view
-// comes from the cell renderer registered for it (ViewCellRenderer renders the cell's Forms view). Row taps
-// and pull-to-refresh go back to the element.
+// comes from the cell renderer registered for it (ViewCellRenderer renders the cell's Forms view); the list's
+// header and footer views are the native list's header and footer rows. Row taps
+// and pull-to-refresh go back to the element; its ScrollTo scrolls the native list.
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -144,10 +145,41 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
+    /// <summary>
+    /// The native view of a Forms view placed in a native layout (a list's header or footer, a page's title view in
+    /// the app bar): lays the Forms view out at the width it is given, at its own height unless the height is fixed.
+    /// </summary>
+    sealed class ListHeaderContainer : ViewGroup
+    {
+        public ListHeaderContainer(Context context, IVisualElementRenderer renderer) : base(context)
+        {
+            Renderer = renderer;
+            AddView(renderer.View);
+        }
+
+        public IVisualElementRenderer Renderer { get; }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int width = MeasureSpec.GetSize(widthMeasureSpec);
+            int height = MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.Exactly ? MeasureSpec.GetSize(heightMeasureSpec)
+                : (int)Context.ToPixels(Renderer.Element.Measure(Context.FromPixels(width), double.PositiveInfinity, MeasureFlags.IncludeMargins).Request.Height);
+            SetMeasuredDimension(width, height);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(Renderer.Element, new Rectangle(0, 0, Context.FromPixels(r - l), Context.FromPixels(b - t)));
+            Renderer.UpdateLayout();
+        }
+    }
+
     public class ListViewRenderer : ViewRenderer<ListView, AListView>
     {
         SwipeRefreshLayout _refresh;
         ListViewAdapter _adapter;
+        ListHeaderContainer _header;
+        ListHeaderContainer _footer;
 
         public ListViewRenderer(Context context) : base(context)
         {
@@ -163,6 +195,8 @@ namespace Xamarin.Forms.Platform.Android
                 _adapter.Dispose();
                 _adapter = null;
             }
+            if (e.OldElement != null)
+                ((IListViewController)e.OldElement).ScrollToRequested -= HandleScrollToRequested;
 
             if (e.NewElement == null)
                 return;
@@ -179,8 +213,11 @@ namespace Xamarin.Forms.Platform.Android
 
             _adapter = new ListViewAdapter(Context, Element);
             Control.Adapter = _adapter;
+            ((IListViewController)Element).ScrollToRequested += HandleScrollToRequested;
             UpdateIsRefreshing();
             UpdatePullToRefresh();
+            UpdateHeader();
+            UpdateFooter();
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -196,7 +233,32 @@ namespace Xamarin.Forms.Platform.Android
                 UpdatePullToRefresh();
             else if (e.PropertyName == ListView.HasUnevenRowsProperty.PropertyName || e.PropertyName == ListView.RowHeightProperty.PropertyName)
                 _adapter?.NotifyDataSetChanged();
+            else if (e.PropertyName == "HeaderElement")
+                UpdateHeader();
+            else if (e.PropertyName == "FooterElement")
+                UpdateFooter();
         }
+
+        void UpdateHeader()
+        {
+            if (_header != null)
+                Control.RemoveHeaderView(_header);
+            _header = MakeHeader(((IListViewController)Element).HeaderElement);
+            if (_header != null)
+                Control.AddHeaderView(_header);
+        }
+
+        void UpdateFooter()
+        {
+            if (_footer != null)
+                Control.RemoveFooterView(_footer);
+            _footer = MakeHeader(((IListViewController)Element).FooterElement);
+            if (_footer != null)
+                Control.AddFooterView(_footer);
+        }
+
+        ListHeaderContainer MakeHeader(Element element) =>
+            element is View view ? new ListHeaderContainer(Context, Platform.CreateRendererWithContext(view, Context)) : null;
 
         void UpdateIsRefreshing()
         {
@@ -218,7 +280,17 @@ namespace Xamarin.Forms.Platform.Android
 
         void HandleItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            _adapter?.OnItemClick(e.Position);
+            _adapter?.OnItemClick(e.Position - Control.HeaderViewsCount);
+        }
+
+        /// <summary>ScrollTo: the item's row comes to the top of the list (MakeVisible: only if it is not in view).</summary>
+        void HandleScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            int position = ((ITemplatedItemsView<Cell>)Element).TemplatedItems.GetGlobalIndexOfItem(((ITemplatedItemsListScrollToRequestedEventArgs)e).Item) + Control.HeaderViewsCount;
+            AView row = position >= Control.HeaderViewsCount ? Control.GetChildAt(position) : null;
+            if (row == null || (e.Position == ScrollToPosition.MakeVisible && row.Top >= Control.ScrollY && row.Bottom <= Control.ScrollY + Control.Height))
+                return;
+            Control.SetSelection(position);
         }
 
         public override SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint)
@@ -238,6 +310,8 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 if (Control != null)
                     Control.ItemClick -= HandleItemClick;
+                if (Element != null)
+                    ((IListViewController)Element).ScrollToRequested -= HandleScrollToRequested;
                 if (_refresh != null)
                     _refresh.Refresh -= HandleRefresh;
             }

@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms' Android page renderers (not usable here): a page appears when its view is
 // attached to the window and disappears when it is detached; a NavigationPage shows its current page below an
-// AndroidX Toolbar (title, up button, toolbar items); a FlyoutPage shows its detail and, when presented, its
+// AndroidX Toolbar (title, title view, up button, toolbar items); a FlyoutPage shows its detail and, when presented, its
 // flyout above it.
 using System;
 using System.Collections.Generic;
@@ -57,6 +57,7 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
         const int BarHeightDp = 56;
 
         Toolbar _toolbar;
+        ListHeaderContainer _titleView;
         Page _current;
         INotifyCollectionChanged _toolbarItems;
 
@@ -162,7 +163,7 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
         void HandleCurrentPagePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == Page.TitleProperty.PropertyName || e.PropertyName == NavigationPage.HasNavigationBarProperty.PropertyName
-                || e.PropertyName == NavigationPage.HasBackButtonProperty.PropertyName)
+                || e.PropertyName == NavigationPage.HasBackButtonProperty.PropertyName || e.PropertyName == NavigationPage.TitleViewProperty.PropertyName)
                 UpdateToolbar();
         }
 
@@ -185,6 +186,7 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
             bool hasBar = NavigationPage.GetHasNavigationBar(_current);
             _toolbar.Visibility = hasBar ? ViewStates.Visible : ViewStates.Gone;
             _toolbar.Title = _current.Title;
+            UpdateTitleView(NavigationPage.GetTitleView(_current));
 
             bool up = Element.StackDepth > 1 ? NavigationPage.GetHasBackButton(_current) : Element.Parent is FlyoutPage;
             _toolbar.NavigationIcon = up ? new ColorDrawable(new AColor(0, 0, 0, 0)) : null;
@@ -200,6 +202,22 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 
             if (Width > 0 && Height > 0)
                 LayoutContent(Width, Height);
+        }
+
+        /// <summary>A page's title view sits in the app bar after the title, taking the bar's free width.</summary>
+        void UpdateTitleView(View titleView)
+        {
+            if (_titleView?.Renderer.Element == titleView)
+                return;
+            if (_titleView != null)
+                _toolbar.RemoveView(_titleView);
+            _titleView = null;
+            if (titleView == null)
+                return;
+            IVisualElementRenderer renderer = Platform.GetRenderer(titleView) ?? Platform.CreateRendererWithContext(titleView, Context);
+            renderer.View.RemoveFromParent();
+            _titleView = new ListHeaderContainer(Context, renderer);
+            _toolbar.AddView(_titleView, 2, new global::Android.Widget.LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1f));
         }
 
         static List<ToolbarItem> ToolbarItemsOf(Page page) =>

@@ -57,6 +57,7 @@ namespace Android.App
         internal void Attach()
         {
             _current = this;
+            Android.Content.Device.ReadManifest(GetType().Assembly);
         }
 
         public override Context ApplicationContext => this;

@@ -82,7 +82,18 @@ namespace Android.Content
 
         public static Resources Resources => _resources ??= new Resources(new AssetManager(), DisplayMetrics.FromScreen(), Configuration.FromScreen());
         public static Resources.Theme Theme => Resources.NewTheme();
-        public static string PackageName => System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";
+        static string _manifestPackage;
+
+        /// <summary>The package the app's manifest names (once its application is made), else the entry program's name.</summary>
+        public static string PackageName => _manifestPackage ?? System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";
+
+        /// <summary>Reads the package name from the AndroidManifest.xml embedded in the assembly of the [Application] class.</summary>
+        internal static void ReadManifest(System.Reflection.Assembly assembly)
+        {
+            using var stream = assembly.GetManifestResourceStream("AndroidManifest.xml");
+            if (stream != null)
+                _manifestPackage = System.Xml.Linq.XDocument.Load(stream).Root?.Attribute("package")?.Value;
+        }
         public static PackageManager PackageManager { get; } = new PackageManager();
 
         public static Java.IO.File CacheDir => Folder("cache");

@@ -852,23 +852,59 @@ namespace Android.Widget
 
         public void SetSelection(int position)
         {
+            // Row tops are in the list's content, so the row's top becomes the top of the view, as far as the list can scroll.
             var row = GetChildAt(position);
             if (row != null)
-                ScrollY = Math.Max(0, row.Top + ScrollY);
+                ScrollY = Math.Max(0, Math.Min(row.Top, ContentHeight - Height));
+        }
+
+        readonly List<View> _headers = new List<View>();
+        readonly List<View> _footers = new List<View>();
+
+        /// <summary>Rows above the adapter's rows; item positions count them, as on Android.</summary>
+        public int HeaderViewsCount => _headers.Count;
+
+        public int FooterViewsCount => _footers.Count;
+
+        public void AddHeaderView(View v)
+        {
+            _headers.Add(v);
+            Populate();
+        }
+
+        public bool RemoveHeaderView(View v)
+        {
+            bool removed = _headers.Remove(v);
+            Populate();
+            return removed;
+        }
+
+        public void AddFooterView(View v)
+        {
+            _footers.Add(v);
+            Populate();
+        }
+
+        public bool RemoveFooterView(View v)
+        {
+            bool removed = _footers.Remove(v);
+            Populate();
+            return removed;
         }
 
         void Populate()
         {
             var old = new List<View>();
             for (var i = 0; i < ChildCount; i++)
-                old.Add(GetChildAt(i));
+                if (!_headers.Contains(GetChildAt(i)) && !_footers.Contains(GetChildAt(i)))
+                    old.Add(GetChildAt(i));
             RemoveAllViews();
-            if (_adapter == null)
-                return;
-            for (var i = 0; i < _adapter.Count; i++)
+            var rows = new List<View>(_headers);
+            for (var i = 0; i < (_adapter?.Count ?? 0); i++)
+                rows.Add(_adapter.GetView(i, i < old.Count ? old[i] : null, this));
+            rows.AddRange(_footers);
+            foreach (var row in rows)
             {
-                var convert = i < old.Count ? old[i] : null;
-                var row = _adapter.GetView(i, convert, this);
                 if (row.Parent != null)
                     ((ViewGroup)row.Parent).RemoveView(row);
                 AddView(row, -1, new ViewGroup.LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent));
@@ -934,19 +970,21 @@ namespace Android.Widget
                     if (_dragging || Math.Abs(dy) > ViewConfiguration.TouchSlopDp * (Resources?.DisplayMetrics.Density ?? 1f))
                     {
                         _dragging = true;
-                        var content = ChildCount == 0 ? 0 : GetChildAt(ChildCount - 1).Bottom + ScrollY + PaddingBottom;
-                        ScrollY = (int)Math.Clamp(ScrollY + dy, 0, Math.Max(0, content - Height));
+                        ScrollY = (int)Math.Clamp(ScrollY + dy, 0, Math.Max(0, ContentHeight - Height));
                         _downY = e.GetY();
                     }
                     return true;
                 case MotionEventActions.Up:
-                    if (!_dragging && _downRow != null && _downPosition == RowAt(e.GetY()) && (_adapter?.IsEnabled(_downPosition) ?? false))
-                        PerformItemClick(_downRow, _downPosition, _adapter.GetItemId(_downPosition));
+                    var item = _downPosition - _headers.Count;
+                    if (!_dragging && _downRow != null && _downPosition == RowAt(e.GetY()) && item >= 0 && item < (_adapter?.Count ?? 0) && _adapter.IsEnabled(item))
+                        PerformItemClick(_downRow, _downPosition, _adapter.GetItemId(item));
                     _downRow = null;
                     return true;
             }
             return true;
         }
+
+        int ContentHeight => ChildCount == 0 ? 0 : GetChildAt(ChildCount - 1).Bottom + PaddingBottom;
 
         int RowAt(float y)
         {

@@ -3,6 +3,7 @@
 // recycled across), with item decorations' offsets and drag scrolling. Only the members the code uses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
@@ -440,6 +441,9 @@ namespace AndroidX.RecyclerView.Widget
                 if (!items.Exists(x => x.Child == child))
                     view.RemoveViewAt(i);
             }
+            // The children in the adapter's order, as the items are laid out (an inserted item's view came in last).
+            if (items.Where((x, i) => view.IndexOfChild(x.Child) != i).Any())
+                items.ForEach(x => view.BringChildToFront(x.Child));
 
             var pos = vertical ? view.PaddingTop : view.PaddingLeft;
             for (var row = 0; row * spans < items.Count; row++)

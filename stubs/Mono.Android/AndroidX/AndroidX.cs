@@ -209,7 +209,12 @@ namespace AndroidX.AppCompat.Widget
         public string Title
         {
             get => _title?.Text;
-            set => _title.Text = value;
+            set
+            {
+                // As on Android, an empty title takes no room in the bar.
+                _title.Text = value;
+                _title.Visibility = string.IsNullOrEmpty(value) ? ViewStates.Gone : ViewStates.Visible;
+            }
         }
 
         public void SetTitleTextColor(Color color) => _title.SetTextColor(color);

@@ -9,10 +9,11 @@ namespace BrineVio.Tests.Jobs
         [Fact]
         public void NewUserSeesTheLoginPage()
         {
-            var screens = new AppSession().Run();
+            var screens = new AppSession().Run("tap 99");
 
             Assert.Contains("(LoginPage)", screens[0]);
             Assert.Contains("button: Anmelden", screens[0]);
+            Assert.StartsWith("? ", screens[1]);
         }
 
         [Fact]

@@ -107,6 +107,7 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
                 ItemChangedNotifierCommand.RaiseCanExecuteChanged();
                 AzureSyncCommand.RaiseCanExecuteChanged();
                 MarkItemSyncedAzureCommand.RaiseCanExecuteChanged();
+                RecordSpeechForItemCommand.RaiseCanExecuteChanged();
             }
 
             get => base.IsBusy;
