@@ -205,8 +205,8 @@ namespace Seldenor.CameraView.Android
             try
             {
                 // Only one renderer may hold the camera at a time; a second start is logged by the
-                // catch below and leaves the camera untouched.
-                if (Instance != null)
+                // catch below and leaves the camera untouched. A paused renderer is still the instance.
+                if (Instance != null && Instance != this)
                     throw new InvalidOperationException("It is not allowed to have two CameraPage at the same time.");
 
                 Instance = this;
@@ -260,6 +260,8 @@ namespace Seldenor.CameraView.Android
         public void OnPause()
         {
             StopCameraView();
+            // Stays the instance while paused, so that FormsActivity.OnResume starts it again.
+            Instance = this;
         }
 
         private void TakePhoto()
