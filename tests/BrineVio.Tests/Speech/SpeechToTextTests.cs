@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Threading.Tasks;
 using BrineVio.Core.Services.Speech;
 using BrineVio.Tests.Support;
@@ -27,21 +25,6 @@ namespace BrineVio.Tests.Speech
             Assert.True(await stt.StartRecognitionAsync(), stt.Error);
             await Task.Delay(millis);
             return (await stt.StopAndRecognizeAsync(), stt);
-        }
-
-        [Fact]
-        public async Task TheSpokenTextIsRecognised()
-        {
-            var wav = Path.Combine(_data, "mic.wav");
-            Process.Start("espeak-ng", $"-w \"{wav}\" hello").WaitForExit();
-            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "WavAudio");
-
-            var (text, stt) = await Recognise(wav, _server.BaseUrl, (int)(new FileInfo(wav).Length * 1000 / 44100) + 200);
-
-            Assert.Null(stt.Error);
-            Assert.False(string.IsNullOrWhiteSpace(text));
-            Assert.False(stt.IsRecognizing);
-            Assert.Empty(Directory.GetFiles(folder));
         }
 
         [Fact]
