@@ -632,9 +632,7 @@ namespace Xamarin.Forms.Platform.Android
             Bitmap bitmap = null;
             try
             {
-                IImageSourceHandler handler = source == null ? null : Xamarin.Forms.Internals.Registrar.Registered.GetHandlerForObject<IImageSourceHandler>(source);
-                if (handler != null)
-                    bitmap = await handler.LoadImageAsync(source, Context);
+                bitmap = await LoadBitmapAsync(source);
             }
             catch (Exception)
             {
@@ -646,6 +644,13 @@ namespace Xamarin.Forms.Platform.Android
             Control.SetImageBitmap(bitmap);
             controller.SetIsLoading(false);
             ((IVisualElementController)Element).NativeSizeChanged();
+        }
+
+        /// <summary>Loads the picture through the image source handler registered for the source.</summary>
+        protected virtual async Task<Bitmap> LoadBitmapAsync(ImageSource source)
+        {
+            IImageSourceHandler handler = source == null ? null : Xamarin.Forms.Internals.Registrar.Registered.GetHandlerForObject<IImageSourceHandler>(source);
+            return handler == null ? null : await handler.LoadImageAsync(source, Context);
         }
     }
 

@@ -2,7 +2,6 @@
 // through the image cache and decoded into the ImageView's Bitmap (scaled down to the view's requested size when
 // DownsampleToViewSize is set); other sources are loaded by the platform's image source handlers.
 using System;
-using System.ComponentModel;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.Graphics;
@@ -12,17 +11,14 @@ using FFImageLoading.Cache;
 using FFImageLoading.Forms;
 using FFImageLoading.Forms.Platform;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: ExportRenderer(typeof(CachedImage), typeof(CachedImageRenderer))]
 
 namespace FFImageLoading.Forms.Platform
 {
-    public class CachedImageRenderer : ViewRenderer<CachedImage, ImageView>
+    public class CachedImageRenderer : ImageRenderer
     {
-        ImageSource _loading;
-
         public CachedImageRenderer(Context context) : base(context)
         {
         }
@@ -35,87 +31,31 @@ namespace FFImageLoading.Forms.Platform
         {
         }
 
-        protected override void OnElementChanged(ElementChangedEventArgs<CachedImage> e)
+        CachedImage Image => (CachedImage)Element;
+
+        protected override async Task<Bitmap> LoadBitmapAsync(ImageSource source)
         {
-            base.OnElementChanged(e);
-
-            if (e.NewElement == null)
-                return;
-
-            if (Control == null)
-                SetNativeControl(new ImageView(Context));
-
-            UpdateAspect();
-            UpdateSourceAsync();
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-
-            if (Control == null)
-                return;
-
-            if (e.PropertyName == Image.SourceProperty.PropertyName)
-                UpdateSourceAsync();
-            else if (e.PropertyName == Image.AspectProperty.PropertyName)
-                UpdateAspect();
-        }
-
-        void UpdateAspect()
-        {
-            Control.SetScaleType(Element.Aspect == Aspect.Fill ? ImageView.ScaleType.FitXy
-                : Element.Aspect == Aspect.AspectFill ? ImageView.ScaleType.CenterCrop : ImageView.ScaleType.FitCenter);
-        }
-
-        async void UpdateSourceAsync()
-        {
-            ImageSource source = Element.Source;
-            _loading = source;
-            var controller = (IImageController)Element;
-            controller.SetIsLoading(true);
-            Bitmap bitmap = null;
-            try
-            {
-                bitmap = await LoadAsync(source);
-                if (bitmap != null && Element.DownsampleToViewSize)
-                    bitmap = Downsample(bitmap);
-            }
-            catch (Exception)
-            {
-                // A picture that cannot be read leaves the view empty.
-            }
-
-            if (Element == null || _loading != source)
-                return;
-            Control.SetImageBitmap(bitmap);
-            controller.SetIsLoading(false);
-            ((IVisualElementController)Element).NativeSizeChanged();
-        }
-
-        async Task<Bitmap> LoadAsync(ImageSource source)
-        {
-            if (source == null)
-                return null;
-
+            Bitmap bitmap;
             if (source is FileImageSource fileSource)
             {
                 var file = fileSource.File;
                 if (string.IsNullOrEmpty(file))
                     return null;
                 var bytes = await Task.Run(() => ImageCache.GetOrLoad(file, file));
-                return BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
+                bitmap = BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
             }
-
-            var handler = Registrar.Registered.GetHandlerForObject<IImageSourceHandler>(source);
-            return handler == null ? null : await handler.LoadImageAsync(source, Context);
+            else
+            {
+                bitmap = await base.LoadBitmapAsync(source);
+            }
+            return bitmap != null && Image.DownsampleToViewSize ? Downsample(bitmap) : bitmap;
         }
 
         /// <summary>Scales the picture down (keeping its proportions) so that it still covers the requested size.</summary>
         Bitmap Downsample(Bitmap bitmap)
         {
-            double width = Context.ToPixels(Element.WidthRequest > 0 ? Element.WidthRequest : Element.Width);
-            double height = Context.ToPixels(Element.HeightRequest > 0 ? Element.HeightRequest : Element.Height);
+            double width = Context.ToPixels(Image.WidthRequest > 0 ? Image.WidthRequest : Image.Width);
+            double height = Context.ToPixels(Image.HeightRequest > 0 ? Image.HeightRequest : Image.Height);
             if (width <= 0 || height <= 0)
                 return bitmap;
 
