@@ -1,6 +1,6 @@
 // Stand-in for the phone's screen (Android is not available here): prints what the activity's window and the
 // open dialogs show, as numbered lines read from the native views the renderers made (labels, entries,
-// buttons, switches and check boxes, list and collection rows (a list's header and footer as what they hold;
+// buttons, switches and check boxes, list and collection rows (a list's header as what it holds;
 // once a list is scrolled, its first row in view is marked), the app bar and its items, popups, toasts),
 // and what the stand-in devices did (intents started, notifications posted). The numbers are what the
 // commands (Commands.cs) refer to.
@@ -156,16 +156,15 @@ namespace AndroidHost
                     Heading(indent + "list" + (list.Parent is SwipeRefreshLayout refresh && refresh.Refreshing ? " (refreshing)" : "")
                         + (list.ChildCount == 0 ? ": empty" : ":"));
                     int headers = (list as Android.Widget.ListView)?.HeaderViewsCount ?? 0;
-                    int footers = (list as Android.Widget.ListView)?.FooterViewsCount ?? 0;
                     bool top = list.ScrollY > 0;
                     for (int i = 0; i < list.ChildCount; i++)
                     {
                         AView row = list.GetChildAt(i);
                         if (row.Visibility != ViewStates.Visible)
                             continue;
-                        if (i < headers || i >= list.ChildCount - footers)
+                        if (i < headers)
                         {
-                            // A list's header or footer shows what it holds, not a row to select.
+                            // A list's header shows what it holds, not a row to select.
                             Walk(row, indent + "  ");
                             continue;
                         }

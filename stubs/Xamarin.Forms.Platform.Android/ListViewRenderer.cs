@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms' Android ListView and cell renderers (not usable here): the ListView is an Android
 // ListView inside a SwipeRefreshLayout, fed by an adapter over the list's templated cells; each cell's view
 // comes from the cell renderer registered for it (ViewCellRenderer renders the cell's Forms view); the list's
-// header and footer views are the native list's header and footer rows. Row taps
+// header view is the native list's header row. Row taps
 // and pull-to-refresh go back to the element; its ScrollTo scrolls the native list.
 using System;
 using System.Collections.Specialized;
@@ -146,7 +146,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// The native view of a Forms view placed in a native layout (a list's header or footer, a page's title view in
+    /// The native view of a Forms view placed in a native layout (a list's header, a page's title view in
     /// the app bar): lays the Forms view out at the width it is given, at its own height unless the height is fixed.
     /// </summary>
     sealed class ListHeaderContainer : ViewGroup
@@ -179,7 +179,6 @@ namespace Xamarin.Forms.Platform.Android
         SwipeRefreshLayout _refresh;
         ListViewAdapter _adapter;
         ListHeaderContainer _header;
-        ListHeaderContainer _footer;
 
         public ListViewRenderer(Context context) : base(context)
         {
@@ -217,7 +216,6 @@ namespace Xamarin.Forms.Platform.Android
             UpdateIsRefreshing();
             UpdatePullToRefresh();
             UpdateHeader();
-            UpdateFooter();
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -235,8 +233,6 @@ namespace Xamarin.Forms.Platform.Android
                 _adapter?.NotifyDataSetChanged();
             else if (e.PropertyName == "HeaderElement")
                 UpdateHeader();
-            else if (e.PropertyName == "FooterElement")
-                UpdateFooter();
         }
 
         void UpdateHeader()
@@ -246,15 +242,6 @@ namespace Xamarin.Forms.Platform.Android
             _header = MakeHeader(((IListViewController)Element).HeaderElement);
             if (_header != null)
                 Control.AddHeaderView(_header);
-        }
-
-        void UpdateFooter()
-        {
-            if (_footer != null)
-                Control.RemoveFooterView(_footer);
-            _footer = MakeHeader(((IListViewController)Element).FooterElement);
-            if (_footer != null)
-                Control.AddFooterView(_footer);
         }
 
         ListHeaderContainer MakeHeader(Element element) =>

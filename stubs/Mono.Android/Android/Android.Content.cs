@@ -87,12 +87,22 @@ namespace Android.Content
         /// <summary>The package the app's manifest names (once its application is made), else the entry program's name.</summary>
         public static string PackageName => _manifestPackage ?? System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";
 
-        /// <summary>Reads the package name from the AndroidManifest.xml embedded in the assembly of the [Application] class.</summary>
+        /// <summary>The manifest's versionName, versionCode and application label (its @string resolved).</summary>
+        internal static string VersionName, Label;
+        internal static int VersionCode;
+
+        /// <summary>Reads the package name, version and label from the AndroidManifest.xml embedded in the assembly of the [Application] class.</summary>
         internal static void ReadManifest(System.Reflection.Assembly assembly)
         {
             using var stream = assembly.GetManifestResourceStream("AndroidManifest.xml");
-            if (stream != null)
-                _manifestPackage = System.Xml.Linq.XDocument.Load(stream).Root?.Attribute("package")?.Value;
+            if (stream == null)
+                return;
+            var root = System.Xml.Linq.XDocument.Load(stream).Root;
+            System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
+            _manifestPackage = root.Attribute("package")?.Value;
+            VersionName = root.Attribute(android + "versionName")?.Value;
+            int.TryParse(root.Attribute(android + "versionCode")?.Value, out VersionCode);
+            Label = ResourceTable.ResolveText(assembly, root.Element("application")?.Attribute(android + "label")?.Value);
         }
         public static PackageManager PackageManager { get; } = new PackageManager();
 
@@ -479,23 +489,31 @@ namespace Android.Content.PM
     [Register("android/content/pm/PackageManager", DoNotGenerateAcw = true)]
     public class PackageManager : Java.Lang.Object
     {
-        /// <summary>The app's package information: versionName from the entry assembly's informational version.</summary>
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        /// <summary>The app's package information, as its manifest gives it.</summary>
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo
         {
-            var asm = System.Reflection.Assembly.GetEntryAssembly();
-            var info = (System.Reflection.AssemblyInformationalVersionAttribute)Attribute.GetCustomAttribute(asm, typeof(System.Reflection.AssemblyInformationalVersionAttribute));
-            return new PackageInfo
-            {
-                PackageName = packageName,
-                VersionName = info?.InformationalVersion?.Split('+')[0] ?? asm?.GetName().Version?.ToString(3),
-            };
-        }
+            PackageName = packageName,
+            VersionName = Device.VersionName,
+            VersionCode = Device.VersionCode,
+            ApplicationInfo = new ApplicationInfo(Device.Label),
+        };
     }
 
     public class PackageInfo : Java.Lang.Object
     {
         public string PackageName { get; set; }
         public string VersionName { get; set; }
+        public int VersionCode { get; set; }
+        public ApplicationInfo ApplicationInfo { get; set; }
+    }
+
+    public class ApplicationInfo : Java.Lang.Object
+    {
+        readonly string _label;
+
+        public ApplicationInfo(string label) => _label = label;
+
+        public string LoadLabel(PackageManager pm) => _label;
     }
 
     [Flags]

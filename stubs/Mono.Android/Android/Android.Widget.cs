@@ -859,12 +859,9 @@ namespace Android.Widget
         }
 
         readonly List<View> _headers = new List<View>();
-        readonly List<View> _footers = new List<View>();
 
         /// <summary>Rows above the adapter's rows; item positions count them, as on Android.</summary>
         public int HeaderViewsCount => _headers.Count;
-
-        public int FooterViewsCount => _footers.Count;
 
         public void AddHeaderView(View v)
         {
@@ -879,30 +876,16 @@ namespace Android.Widget
             return removed;
         }
 
-        public void AddFooterView(View v)
-        {
-            _footers.Add(v);
-            Populate();
-        }
-
-        public bool RemoveFooterView(View v)
-        {
-            bool removed = _footers.Remove(v);
-            Populate();
-            return removed;
-        }
-
         void Populate()
         {
             var old = new List<View>();
             for (var i = 0; i < ChildCount; i++)
-                if (!_headers.Contains(GetChildAt(i)) && !_footers.Contains(GetChildAt(i)))
+                if (!_headers.Contains(GetChildAt(i)))
                     old.Add(GetChildAt(i));
             RemoveAllViews();
             var rows = new List<View>(_headers);
             for (var i = 0; i < (_adapter?.Count ?? 0); i++)
                 rows.Add(_adapter.GetView(i, i < old.Count ? old[i] : null, this));
-            rows.AddRange(_footers);
             foreach (var row in rows)
             {
                 if (row.Parent != null)

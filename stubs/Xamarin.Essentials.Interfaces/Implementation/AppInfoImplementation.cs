@@ -1,25 +1,20 @@
-// Stand-in for Xamarin.Essentials (not usable here): the app's name and version, read from the entry assembly
-// of the process that runs it.
+// Stand-in for Xamarin.Essentials (not usable here): the app's name and version, from the app's manifest
+// (Xamarin.Essentials.AppInfo).
 using System;
-using System.Reflection;
 using Xamarin.Essentials.Interfaces;
 
 namespace Xamarin.Essentials.Implementation
 {
     public class AppInfoImplementation : IAppInfo
     {
-        static Assembly Entry => Assembly.GetEntryAssembly() ?? typeof(AppInfoImplementation).Assembly;
+        public string PackageName => AppInfo.PackageName;
 
-        public string PackageName => Entry.GetName().Name;
+        public string Name => AppInfo.Name;
 
-        public string Name => Entry.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? PackageName;
+        public Version Version => Version.Parse(VersionString);
 
-        public Version Version => Entry.GetName().Version ?? new Version(0, 0, 0, 0);
+        public string VersionString => AppInfo.VersionString;
 
-        /// <summary>Major.minor.build, as a version name.</summary>
-        public string VersionString => Version.ToString(3);
-
-        /// <summary>The revision, as a build number.</summary>
-        public string BuildString => Math.Max(Version.Revision, 0).ToString();
+        public string BuildString => AppInfo.BuildString;
     }
 }

@@ -86,7 +86,7 @@ namespace BrineVio.Tests.Jobs
                 var data = MeasurementScreensData.Rows(servers, "project_data", "gliederung2");
 
                 Assert.Contains(" 10  entry: \"1\"", s[11]);
-                Assert.Contains(" 17  entry: \"1.0.0\"", s[11]);
+                Assert.Contains(" 17  entry: \"1.0\"", s[11]);
                 Assert.Contains(" 19  label: Max Muster (max)", s[11]);
                 Assert.Contains("  5  switch [x]", s[14]);
                 Assert.Contains("  8  switch [ ]", s[14]);

@@ -58,13 +58,22 @@ namespace BrineVio.Tests.Jobs
             using (var servers = Servers())
             {
                 var app = Session(servers);
-                var s = app.Run(PicturesTab.Concat(new[] { "tap 30", "choose 34", "wait 2", "tap 34", "wait 2", "tap 33", "wait 1",
+                // A gallery picture whose file is larger than the drawn JPEG: noise without red, as a PNG.
+                using (var noise = new SKBitmap(320, 240))
+                {
+                    var random = new System.Random(1);
+                    noise.Pixels = noise.Pixels.Select(_ => new SKColor(0, (byte)random.Next(256), (byte)random.Next(256))).ToArray();
+                    File.WriteAllBytes(Path.Combine(app.Environment["STANDIN_GALLERY"], "a.jpg"), noise.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+                }
+                var s = app.Run(PicturesTab.Concat(new[] { "tap 30", "choose 33", "choose 33", "tap 33", "wait 1",
                     "draw 41 100,400 400,800 700,400", "tap 36", "choose 42", "wait 2" }).ToArray());
 
-                Assert.Contains("41  [DrawingCanvasView", s[16]);
-                Assert.Contains("-- dialog: Zeichnung speichern --", s[18]);
-                Assert.DoesNotContain("DrawingCanvasView", s[20]);
+                Assert.Contains("41  [DrawingCanvasView", s[14]);
+                Assert.Contains("-- dialog: Zeichnung speichern --", s[16]);
+                Assert.DoesNotContain("DrawingCanvasView", s[18]);
                 Assert.True(Pixels(Photos(app).Single(), c => c.Red > c.Blue + 50) > 300);
+                // The file holds the drawn JPEG alone, ending with its end marker.
+                Assert.Equal(new byte[] { 0xFF, 0xD9 }, File.ReadAllBytes(Photos(app).Single()).TakeLast(2));
             }
         }
 

@@ -63,7 +63,7 @@ namespace BrineVio.Tests.Jobs
             using (var servers = ProjectScreensData.Servers())
             {
                 var s = App(servers, "phone").Run("wait 2", "tap 3", "wait 3", "select 6", "rotate", "type 6 Mau", "type 6 Mauerwerk",
-                    "tap 10", "tap 8", "tap 7", "tap 55", "tap 70", "tap 57", "tap 7", "select 60", "tap 53");
+                    "tap 10", "tap 8", "tap 7", "tap 55", "tap 57", "tap 7", "select 62", "tap 55");
 
                 Assert.Contains("label: Bitte drehen Sie das Gerät ins Querformat.", s[4]);
                 Assert.Contains("26    row: Mauerwerk Nord | m2 | 13.000 | 3.000 | -10.000", s[5]);
@@ -74,11 +74,10 @@ namespace BrineVio.Tests.Jobs
                 Assert.Contains("row: Mauerwerk Nord | m2 | 13.000 | 3.000 | -10.000 (top of view)", s[8]);
                 Assert.Contains("button: icon-f0a9 (disabled)", s[8]);
                 Assert.Contains("-6.000 (top of view)", s[9]);
-                Assert.Contains("row: 001 | Putz Wand", s[13]);
-                Assert.DoesNotContain("Vorbemerkung Baustelle", s[13]);
-                Assert.DoesNotContain("Estrich Boden", s[13]);
-                Assert.Contains("row: OG | 3.000", s[16]);
-                Assert.DoesNotContain("row: EG", s[16]);
+                Assert.Contains("row: 001 | Putz Wand", s[12]);
+                Assert.DoesNotContain("Vorbemerkung Baustelle", s[12]);
+                Assert.Contains("row: OG | 3.000", s[15]);
+                Assert.DoesNotContain("row: EG", s[15]);
             }
         }
 

@@ -92,7 +92,7 @@ namespace BrineVio.Core.ViewModels.Drawing
                 Dialogs.ShowLoading(Resources[Strings.DrawingPageDialogLoading]);
                 // The stream is disposed before the page closes, so the file is fully written when
                 // the caller receives true.
-                using (var outStream = File.Open(ImageFilePath, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var outStream = File.Open(ImageFilePath, FileMode.Create, FileAccess.Write))
                 {
                     await ImageSaveInvoker.Invoke(outStream, JpegQuality);
                 }
