@@ -1,7 +1,7 @@
 // Stand-in for the phone's touch screen and keys (Android is not available here): the typed commands become
 // touches on the native views of the numbered lines (through the activity's or dialog's window, as Android
-// delivers them), text typed into an EditText with its keyboard action, dialog choices, the back key and the
-// device turned (rotate).
+// delivers them; hold keeps the finger down on a row past the long-press time), text typed into an EditText with
+// its keyboard action, dialog choices, the back key and the device turned (rotate).
 // A command the user gets wrong prints a short message.
 using System;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace AndroidHost
 {
     sealed class Commands
     {
-        public const string Help = "commands: tap N, type N text, select N, toggle N, draw N x,y x,y ..., choose N, back, rotate, show, wait S, quit";
+        public const string Help = "commands: tap N, type N text, select N, hold N, toggle N, draw N x,y x,y ..., choose N, back, rotate, show, wait S, quit";
 
         readonly Activity _activity;
         readonly Screen _screen;
@@ -56,6 +56,7 @@ namespace AndroidHost
                 case "tap":
                 case "type":
                 case "select":
+                case "hold":
                 case "toggle":
                 case "draw":
                 case "choose":
@@ -94,6 +95,12 @@ namespace AndroidHost
                         return Fail("line " + number + " is not a list row");
                     ScrollIntoList(line.View);
                     Tap(line.View);
+                    return true;
+                case "hold":
+                    if (line.Kind != "row")
+                        return Fail("line " + number + " is not a list row");
+                    ScrollIntoList(line.View);
+                    Touch(line.View, new List<(float, float)> { (line.View.Width / 2f, line.View.Height / 2f) }, 2 * ViewConfiguration.LongPressTimeout);
                     return true;
                 case "toggle":
                     if (line.Kind != "toggle")
@@ -188,9 +195,10 @@ namespace AndroidHost
         /// <summary>
         /// A touch stream (down, moves, up) at points in the view's own pixels. It enters where Android would
         /// deliver it: at the window, through the views above the target, as far up as the first point lies
-        /// inside them (a view scrolled out of its parent gets the touch itself).
+        /// inside them (a view scrolled out of its parent gets the touch itself). A hold keeps the finger down at the
+        /// first point that many milliseconds while the app runs.
         /// </summary>
-        void Touch(AView target, List<(float X, float Y)> points)
+        void Touch(AView target, List<(float X, float Y)> points, int hold = 0)
         {
             AView entry = target;
             float dx = 0, dy = 0;
@@ -216,7 +224,9 @@ namespace AndroidHost
             {
                 MotionEventActions action = i == 0 ? MotionEventActions.Down : i == points.Count ? MotionEventActions.Up : MotionEventActions.Move;
                 (float x, float y) = points[Math.Min(i, points.Count - 1)];
-                dispatch(MotionEvent.Obtain(down, down + i * 16, action, x + dx, y + dy, 0));
+                dispatch(MotionEvent.Obtain(down, down + i * 16 + (i > 0 ? hold : 0), action, x + dx, y + dy, 0));
+                if (i == 0 && hold > 0)
+                    StandInLooper.Main.RunFor(TimeSpan.FromMilliseconds(hold));
             }
         }
     }

@@ -2,10 +2,14 @@
 // ListView inside a SwipeRefreshLayout, fed by an adapter over the list's templated cells; each cell's view
 // comes from the cell renderer registered for it (ViewCellRenderer renders the cell's Forms view); the list's
 // header and footer views are the native list's header and footer rows. Row taps
-// and pull-to-refresh go back to the element; its ScrollTo scrolls the native list.
+// and pull-to-refresh go back to the element; its ScrollTo scrolls the native list. A long press on a row whose cell
+// has context actions shows their texts (Android shows them in a contextual action bar; here as a list dialog) and
+// the one picked is activated.
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
@@ -205,6 +209,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var list = new AListView(Context);
                 list.ItemClick += HandleItemClick;
+                list.ItemLongClick += HandleItemLongClick;
                 _refresh = new SwipeRefreshLayout(Context);
                 _refresh.Refresh += HandleRefresh;
                 _refresh.AddView(list);
@@ -283,6 +288,11 @@ namespace Xamarin.Forms.Platform.Android
             _adapter?.OnItemClick(e.Position - Control.HeaderViewsCount);
         }
 
+        void HandleItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e)
+        {
+            e.Handled = _adapter?.OnItemLongClick(e.Position - Control.HeaderViewsCount) == true;
+        }
+
         /// <summary>ScrollTo: the item's row comes to the top of the list (MakeVisible: only if it is not in view).</summary>
         void HandleScrollToRequested(object sender, ScrollToRequestedEventArgs e)
         {
@@ -309,7 +319,10 @@ namespace Xamarin.Forms.Platform.Android
                     _adapter = null;
                 }
                 if (Control != null)
+                {
                     Control.ItemClick -= HandleItemClick;
+                    Control.ItemLongClick -= HandleItemLongClick;
+                }
                 if (Element != null)
                     ((IListViewController)Element).ScrollToRequested -= HandleScrollToRequested;
                 if (_refresh != null)
@@ -364,6 +377,19 @@ namespace Xamarin.Forms.Platform.Android
             if (position < 0 || position >= _items.Count || !_items[position].IsEnabled)
                 return;
             ((IListViewController)_element).NotifyRowTapped(position, _items[position]);
+        }
+
+        /// <summary>A long press: the cell's context actions, if it has any, to pick one of; the one picked is activated.</summary>
+        public bool OnItemLongClick(int position)
+        {
+            if (position < 0 || position >= _items.Count || !_items[position].HasContextActions)
+                return false;
+            IList<MenuItem> actions = _items[position].ContextActions;
+            new global::Android.App.AlertDialog.Builder(_context)
+                .SetItems(actions.Select(a => a.Text).ToArray(), (s, e) => ((IMenuItemController)actions[e.Which]).Activate())
+                .Create()
+                .Show();
+            return true;
         }
 
         protected override void Dispose(bool disposing)

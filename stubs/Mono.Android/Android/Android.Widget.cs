@@ -795,6 +795,24 @@ namespace Android.Widget
 
         internal void PerformItemClick(View view, int position, long id) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
 
+        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+
+        /// <summary>A long click on an item; true when a listener took it.</summary>
+        internal bool PerformItemLongClick(int position)
+        {
+            var args = new ItemLongClickEventArgs(position);
+            ItemLongClick?.Invoke(this, args);
+            return args.Handled;
+        }
+
+        public class ItemLongClickEventArgs : EventArgs
+        {
+            public ItemLongClickEventArgs(int position) => Position = position;
+
+            public int Position { get; }
+            public bool Handled { get; set; }
+        }
+
         public class ItemClickEventArgs : EventArgs
         {
             public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
@@ -812,7 +830,10 @@ namespace Android.Widget
         }
     }
 
-    /// <summary>A vertical list of the adapter's rows. All rows are made on layout (no recycling); a tap on a row is an item click.</summary>
+    /// <summary>
+    /// A vertical list of the adapter's rows. All rows are made on layout (no recycling); a tap on a row is an item click,
+    /// a row held still for the long-press time an item long click (when that is taken, lifting the finger clicks nothing).
+    /// </summary>
     [Register("android/widget/ListView", DoNotGenerateAcw = true)]
     public class ListView : AdapterView
     {
@@ -822,6 +843,9 @@ namespace Android.Widget
         View _downRow;
         int _downPosition = -1;
         bool _dragging;
+        readonly Android.OS.Handler _handler = new Android.OS.Handler(Android.OS.Looper.MainLooper);
+        Action _longPress;
+        bool _longPressed;
 
         public ListView(Context context) : base(context)
         {
@@ -964,19 +988,28 @@ namespace Android.Widget
                     _downPosition = RowAt(e.GetY());
                     _downRow = GetChildAt(_downPosition);
                     _dragging = false;
+                    _longPressed = false;
+                    var held = _downPosition - _headers.Count;
+                    if (_downRow != null && held >= 0 && held < (_adapter?.Count ?? 0) && _adapter.IsEnabled(held))
+                    {
+                        _longPress = () => _longPressed = PerformItemLongClick(_downPosition);
+                        _handler.PostDelayed(_longPress, ViewConfiguration.LongPressTimeout);
+                    }
                     return true;
                 case MotionEventActions.Move:
                     var dy = _downY - e.GetY();
                     if (_dragging || Math.Abs(dy) > ViewConfiguration.TouchSlopDp * (Resources?.DisplayMetrics.Density ?? 1f))
                     {
                         _dragging = true;
+                        _handler.RemoveCallbacks(_longPress);
                         ScrollY = (int)Math.Clamp(ScrollY + dy, 0, Math.Max(0, ContentHeight - Height));
                         _downY = e.GetY();
                     }
                     return true;
                 case MotionEventActions.Up:
+                    _handler.RemoveCallbacks(_longPress);
                     var item = _downPosition - _headers.Count;
-                    if (!_dragging && _downRow != null && _downPosition == RowAt(e.GetY()) && item >= 0 && item < (_adapter?.Count ?? 0) && _adapter.IsEnabled(item))
+                    if (!_dragging && !_longPressed && _downRow != null && _downPosition == RowAt(e.GetY()) && item >= 0 && item < (_adapter?.Count ?? 0) && _adapter.IsEnabled(item))
                         PerformItemClick(_downRow, _downPosition, _adapter.GetItemId(item));
                     _downRow = null;
                     return true;
