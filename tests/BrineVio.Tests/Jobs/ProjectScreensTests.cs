@@ -1,11 +1,18 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Text.Json;
+using Azure.Storage;
+using Azure.Storage.Blobs;
+using BrineVio.Core.AResources.Constants;
 using BrineVio.Tests.Support;
 using Xunit;
 
 namespace BrineVio.Tests.Jobs
 {
-    /// <summary>The main menu, the project list, a project's positions and a new Gliederung position, as the app shows them.</summary>
+    /// <summary>The main menu, the project list, a project's deletion, its positions and a new Gliederung position, as the app shows them.</summary>
     public class ProjectScreensTests
     {
         private static AppSession App(StandInProcess servers, string screen)
@@ -54,6 +61,40 @@ namespace BrineVio.Tests.Jobs
                 Assert.Matches("10 +row: A-100 .*\n 11 +row: A-150 \\| Neubau\n 12 +row: A-200 ", t[3]);
                 Assert.Contains("(ProjectDataPage)", t[5]);
                 Assert.Contains("label: A-200 Schule Nord", t[5]);
+            }
+        }
+
+        [Fact]
+        public void AProjectIsDeletedFromTheListWithItsRowsAndPictureAfterACancel()
+        {
+            using (var servers = PictureAndPdfScreensData.Servers())
+            using (var azurite = StandInProcess.Azurite())
+            using (var http = new HttpClient())
+            {
+                var app = PictureAndPdfScreensData.Session(servers, azurite);
+                app.Environment["STANDIN_SCREEN"] = "phone";
+                Directory.CreateDirectory(Path.Combine(app.Documents, "Photos", "10", "D1"));
+                File.Copy(app.Environment["STANDIN_CAMERA"], Path.Combine(app.Documents, "Photos", "10", "D1", "p.jpg"));
+                // Deleted / all rows of project, project_data, project_ausmass and project_pictures on the server.
+                string Rows() => string.Join(" ", new[] { "project", "project_data", "project_ausmass", "project_pictures" }
+                    .Select(t => JsonDocument.Parse(http.GetStringAsync($"{servers.BaseUrl}/tables/{t}?__includeDeleted=true").Result).RootElement.EnumerateArray().ToList())
+                    .Select(rows => $"{rows.Count(r => r.GetProperty("deleted").GetBoolean())}/{rows.Count}"));
+                var blobs = new BlobContainerClient(new Uri($"{azurite.BaseUrl}/{Constants.AzureBlobAccountName}/{Constants.AzurePicturesContainerName}"),
+                    new StorageSharedKeyCredential(Constants.AzureBlobAccountName, Constants.AzureBlobAccountKey));
+
+                // Two refreshes: the first pulls the positions, the second uploads the picture of one.
+                var s = app.Run("wait 2", "tap 3", "wait 3", "tap 3", "wait 3", "hold 5", "choose 7", "choose 8");
+                Assert.Equal("0/2 0/2 0/1 0/1", Rows());
+                Assert.Equal(new[] { "p.jpg" }, blobs.GetBlobs().Select(b => b.Name));
+                var t = app.Run("wait 2", "hold 5", "choose 7", "choose 7", "wait 3");
+
+                Assert.Contains("-- dialog --\n  7  option: Projekt löschen\n", s[6]);
+                Assert.Contains("Möchten Sie das Projekt A-100 (School) wirklich vom Gerät löschen?", s[7]);
+                Assert.Contains("5    row: Auftragsnr. | A-100", s[8]);
+                Assert.Contains("5    row: Auftragsnr. | A-200", t[5]);
+                Assert.DoesNotContain("A-100", t[5]);
+                Assert.Equal("1/2 2/2 1/1 1/1", Rows());
+                Assert.Empty(blobs.GetBlobs());
             }
         }
 

@@ -46,5 +46,14 @@ namespace BrineVio.Core.Views.Pages.Projects
             ItemSelected?.Invoke(sender, e);
         }
 
+        /// <summary>
+        /// Raises the delete item requested event.
+        /// </summary>
+        void Handle_DeleteClicked(object sender, EventArgs e)
+        {
+            // The sender passed on is the row's menu item, whose CommandParameter is the project.
+            DeleteItemRequested?.Invoke(sender, e);
+        }
+
     }
 }

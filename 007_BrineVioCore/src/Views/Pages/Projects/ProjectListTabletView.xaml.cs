@@ -25,5 +25,11 @@ namespace BrineVio.Core.Views.Pages.Projects
             // Passes the list's sender and args through unchanged to the hosting page.
             ItemSelected?.Invoke(sender, e);
         }
+
+        private void Handle_DeleteClicked(object sender, EventArgs e)
+        {
+            // Passes the row's menu item on as the sender; its CommandParameter is the project.
+            DeleteItemRequested?.Invoke(sender, e);
+        }
     }
 }
