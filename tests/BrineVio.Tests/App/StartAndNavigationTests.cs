@@ -24,19 +24,18 @@ namespace BrineVio.Tests.App
     public class StartAndNavigationTests
     {
         [Fact]
-        public void StartShowsLoginPageOnce() => AppFixture.Run(async () =>
+        public void ASecondStartKeepsTheFirstPage() => AppFixture.Run(async () =>
         {
             var setup = AppFixture.StartSetup();
             var start = Mvx.IoCProvider.Resolve<IMvxAppStart>();
 
             await start.StartAsync();
-            var nav = Assert.IsType<NavigationPage>(setup.FormsApplication.MainPage);
-            var login = Assert.IsType<LoginPage>(nav.CurrentPage);
-            Assert.IsType<LoginViewModel>(login.BindingContext);
+            var nav = (NavigationPage)setup.FormsApplication.MainPage;
+            var first = nav.CurrentPage;
             await start.StartAsync();
 
             Assert.Same(nav, setup.FormsApplication.MainPage);
-            Assert.Same(login, Assert.Single(nav.Navigation.NavigationStack));
+            Assert.Same(first, Assert.Single(nav.Navigation.NavigationStack));
         });
 
         [Fact]

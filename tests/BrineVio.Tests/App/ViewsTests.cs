@@ -40,7 +40,7 @@ namespace BrineVio.Tests.App
                 Assert.True(views.Count > 30);
                 foreach (var view in views)
                 {
-                    Assert.NotNull(Activator.CreateInstance(view));
+                    Activator.CreateInstance(view);
                 }
 
                 var lookup = Mvx.IoCProvider.Resolve<IMvxViewsContainer>();

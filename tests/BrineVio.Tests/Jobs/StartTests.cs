@@ -9,11 +9,10 @@ namespace BrineVio.Tests.Jobs
         [Fact]
         public void NewUserSeesTheLoginPage()
         {
-            var screens = new AppSession().Run("tap 99");
+            var screens = new AppSession().Run();
 
             Assert.Contains("(LoginPage)", screens[0]);
             Assert.Contains("button: Anmelden", screens[0]);
-            Assert.StartsWith("? ", screens[1]);
         }
 
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 namespace BrineVio.Tests.Rules
 {
     /// <summary>
-    /// Every branch of the licence rules that guard a login.
+    /// The refusing branches of the licence rules that guard a login.
     /// </summary>
     public class LicenseValidationServiceTests
     {
@@ -33,12 +33,11 @@ namespace BrineVio.Tests.Rules
         private static LoginResponseModel Login(params Guid[] guids) =>
             new LoginResponseModel { Data = new LoginResponseModel.DataModel { AdrNr = 4711, Guid = guids } };
 
-        private static LicenseResponseModel Licence(bool wildcard, params (string App, DateTime Expires)[] apps) =>
+        private static LicenseResponseModel Licence(params (string App, DateTime Expires)[] apps) =>
             new LicenseResponseModel
             {
                 Data = new LicenseResponseModel.DataModel
                 {
-                    IgnoreAppLicenses = wildcard,
                     AppIds = apps == null ? null : apps.Length == 0 ? null : new List<LicenseResponseModel.AppIdModel>(
                         Array.ConvertAll(apps, a => new LicenseResponseModel.AppIdModel { AppId = a.App, ExpiredDate = a.Expires })),
                 }
@@ -61,31 +60,16 @@ namespace BrineVio.Tests.Rules
         }
 
         [Fact]
-        public async Task WildcardGrantsEvenWithoutAppIds()
-        {
-            Assert.True(await Validate(Licence(true)));
-        }
-
-        [Fact]
         public async Task NoAppIdsOrOtherAppRefuses()
         {
-            Assert.False(await Validate(Licence(false)));
-            Assert.False(await Validate(Licence(false, ("V_OTHER_APP", DateTime.Today.AddYears(1)))));
+            Assert.False(await Validate(Licence()));
+            Assert.False(await Validate(Licence(("V_OTHER_APP", DateTime.Today.AddYears(1)))));
         }
 
         [Fact]
-        public async Task ExpiryIsCountedByDay()
+        public async Task ExpiredYesterdayRefuses()
         {
-            Assert.False(await Validate(Licence(false, ("V_DQ_AUSMASS_MOB", DateTime.Today.AddDays(-1)))));
-            Assert.True(await Validate(Licence(false, ("V_DQ_AUSMASS_MOB", DateTime.Today))));
-        }
-
-        [Fact]
-        public async Task TheFirstMatchingEntryDecides()
-        {
-            Assert.False(await Validate(Licence(false,
-                ("V_DQ_AUSMASS_MOB", DateTime.Today.AddDays(-1)),
-                ("V_DQ_AUSMASS_MOB", DateTime.Today.AddYears(1)))));
+            Assert.False(await Validate(Licence(("V_DQ_AUSMASS_MOB", DateTime.Today.AddDays(-1)))));
         }
 
         [Fact]

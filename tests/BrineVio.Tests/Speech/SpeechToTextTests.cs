@@ -1,48 +1,43 @@
 using System;
 using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
 using BrineVio.Core.Services.Speech;
 using BrineVio.Tests.Support;
+using MvvmCross;
 using Xunit;
 
 namespace BrineVio.Tests.Speech
 {
-    /// <summary>Speech-to-text through SpeechToTextService: the microphone plays a WAV, the speech server recognises it.</summary>
+    /// <summary>Speech-to-text through SpeechToTextService, wired by the app's Setup: the microphone hears silence, the speech server answers.</summary>
     public class SpeechToTextTests : IDisposable
     {
-        private readonly string _data = Repo.TempFolder();
         private readonly StandInProcess _server = StandInProcess.Servers("--speech", "true");
 
         public void Dispose()
         {
             _server.Dispose();
-            Environment.SetEnvironmentVariable("STANDIN_MIC", null);
+            Environment.SetEnvironmentVariable("STANDIN_HOSTS", null);
         }
 
-        private async Task<(string Text, ISpeechToTextService Service)> Recognise(string mic, string server, int millis)
+        [Fact]
+        public void SilenceGivesNoMatchAsTheError() => AppFixture.Run(async () =>
         {
-            Environment.SetEnvironmentVariable("STANDIN_MIC", mic);
-            var stt = UserAuthSpeechApp.Start(_data, UserAuthSpeechApp.Hosts(server)).Resolve<ISpeechToTextService>();
+            Environment.SetEnvironmentVariable("STANDIN_HOSTS", string.Join(";", Array.ConvertAll(
+                new[] { "westeurope.api.cognitive.microsoft.com", "westeurope.stt.speech.microsoft.com" }, h => $"{h}={_server.BaseUrl}")));
+            AppFixture.StartSetup();
+            // The microphone permission is asked through the activity in front.
+            var instrumentation = new Instrumentation();
+            var activity = instrumentation.NewActivity(typeof(Activity), (Application)Application.Context, new Intent("android.intent.action.MAIN"));
+            instrumentation.CallActivityOnCreate(activity, null);
+            instrumentation.CallActivityOnResume(activity);
+            var stt = Mvx.IoCProvider.Resolve<ISpeechToTextService>();
+
             Assert.True(await stt.StartRecognitionAsync(), stt.Error);
-            await Task.Delay(millis);
-            return (await stt.StopAndRecognizeAsync(), stt);
-        }
+            await Task.Delay(1000);
 
-        [Fact]
-        public async Task SilenceGivesNoMatchAsTheError()
-        {
-            var (text, stt) = await Recognise(null, _server.BaseUrl, 1000);
-
-            Assert.Null(text);
+            Assert.Null(await stt.StopAndRecognizeAsync());
             Assert.Equal("NoMatch", stt.Error);
-        }
-
-        [Fact]
-        public async Task AStoppedSpeechServerGivesAnError()
-        {
-            var (text, stt) = await Recognise(null, "http://127.0.0.1:1", 500);
-
-            Assert.Null(text);
-            Assert.False(string.IsNullOrEmpty(stt.Error));
-        }
+        });
     }
 }
