@@ -1,5 +1,4 @@
-// Stand-in for MvvmCross.Forms (not served here): a Forms ContentPage with a view model. The view
-// model is the Forms BindingContext and gets the page's lifecycle calls.
+// Stand-in for MvvmCross.Forms (not served here): a Forms ContentPage with a view model (see MvxPageViewModel).
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.ViewModels;
 using Xamarin.Forms;
@@ -8,22 +7,20 @@ namespace MvvmCross.Forms.Views
 {
     public class MvxContentPage : ContentPage, IMvxPage
     {
-        private IMvxBindingContext _bindingContext;
+        private MvxPageViewModel _mvx;
+
+        private MvxPageViewModel Mvx => _mvx ??= new MvxPageViewModel(this);
 
         public object DataContext
         {
-            get => ((IMvxBindingContextOwner)this).BindingContext.DataContext;
-            set
-            {
-                base.BindingContext = value;
-                ((IMvxBindingContextOwner)this).BindingContext.DataContext = value;
-            }
+            get => Mvx.DataContext;
+            set => Mvx.DataContext = value;
         }
 
         IMvxBindingContext IMvxBindingContextOwner.BindingContext
         {
-            get => _bindingContext ??= new MvxBindingContext(base.BindingContext);
-            set => _bindingContext = value;
+            get => Mvx.BindingContext;
+            set => Mvx.BindingContext = value;
         }
 
         /// <summary>
@@ -31,7 +28,7 @@ namespace MvvmCross.Forms.Views
         /// </summary>
         public IMvxViewModel ViewModel
         {
-            get => DataContext as IMvxViewModel;
+            get => Mvx.ViewModel;
             set
             {
                 DataContext = value;
@@ -47,33 +44,25 @@ namespace MvvmCross.Forms.Views
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            ((IMvxBindingContextOwner)this).BindingContext.DataContext = base.BindingContext;
+            Mvx.BindingContextChanged();
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            ViewModel?.ViewAppearing();
-            ViewModel?.ViewAppeared();
+            Mvx.Appearing();
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            ViewModel?.ViewDisappearing();
-            ViewModel?.ViewDisappeared();
+            Mvx.Disappearing();
         }
 
-        /// <summary>
-        /// A page taken out of its navigation (popped, removed, replaced) is finished.
-        /// </summary>
         protected override void OnParentSet()
         {
             base.OnParentSet();
-            if (Parent == null)
-            {
-                ViewModel?.ViewDestroy(true);
-            }
+            Mvx.ParentSet();
         }
     }
 
