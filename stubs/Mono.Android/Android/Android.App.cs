@@ -422,6 +422,28 @@ namespace Android.App
         public readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> Buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
     }
 
+    /// <summary>What the framework's and AppCompat's AlertDialog builders share: they fill an alert's content.</summary>
+    public abstract class AlertDialogBuilder<TBuilder> : Java.Lang.Object where TBuilder : AlertDialogBuilder<TBuilder>
+    {
+        internal AlertDialogBuilder(Context context, int themeResId)
+        {
+            Context = context;
+            ThemeResId = themeResId;
+        }
+
+        public Context Context { get; }
+        internal int ThemeResId { get; }
+        internal AlertContent Content { get; } = new AlertContent();
+
+        public TBuilder SetTitle(string title) { Content.Title = title; return (TBuilder)this; }
+        public TBuilder SetMessage(string message) { Content.Message = message; return (TBuilder)this; }
+        public TBuilder SetCancelable(bool cancelable) { Content.Cancelable = cancelable; return (TBuilder)this; }
+        public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { Content.Buttons[DialogButtonType.Positive] = (text, handler); return (TBuilder)this; }
+        public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { Content.Buttons[DialogButtonType.Negative] = (text, handler); return (TBuilder)this; }
+        public TBuilder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { Content.Buttons[DialogButtonType.Neutral] = (text, handler); return (TBuilder)this; }
+        public TBuilder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { Content.Items = items; Content.ItemsHandler = handler; return (TBuilder)this; }
+    }
+
     [Register("android/app/AlertDialog", DoNotGenerateAcw = true)]
     public class AlertDialog : Dialog
     {
@@ -457,30 +479,13 @@ namespace Android.App
             Dismiss();
         }
 
-        public class Builder : Java.Lang.Object
+        public class Builder : AlertDialogBuilder<Builder>
         {
-            readonly AlertContent _content = new AlertContent();
-
             public Builder(Context context) : this(context, 0) { }
 
-            public Builder(Context context, int themeResId)
-            {
-                Context = context;
-                ThemeResId = themeResId;
-            }
+            public Builder(Context context, int themeResId) : base(context, themeResId) { }
 
-            public Context Context { get; }
-            int ThemeResId { get; }
-
-            public Builder SetTitle(string title) { _content.Title = title; return this; }
-            public Builder SetMessage(string message) { _content.Message = message; return this; }
-            public Builder SetCancelable(bool cancelable) { _content.Cancelable = cancelable; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Positive] = (text, handler); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Negative] = (text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { _content.Items = items; _content.ItemsHandler = handler; return this; }
-
-            public AlertDialog Create() => new AlertDialog(Context, ThemeResId, _content);
+            public AlertDialog Create() => new AlertDialog(Context, ThemeResId, Content);
         }
     }
 

@@ -146,30 +146,13 @@ namespace AndroidX.AppCompat.App
     {
         protected AlertDialog(Context context, int themeResId, AlertContent content) : base(context, themeResId, content) { }
 
-        public new class Builder : Java.Lang.Object
+        public new class Builder : AlertDialogBuilder<Builder>
         {
-            readonly AlertContent _content = new AlertContent();
-
             public Builder(Context context) : this(context, 0) { }
 
-            public Builder(Context context, int themeResId)
-            {
-                Context = context;
-                ThemeResId = themeResId;
-            }
+            public Builder(Context context, int themeResId) : base(context, themeResId) { }
 
-            public Context Context { get; }
-            int ThemeResId { get; }
-
-            public Builder SetTitle(string title) { _content.Title = title; return this; }
-            public Builder SetMessage(string message) { _content.Message = message; return this; }
-            public Builder SetCancelable(bool cancelable) { _content.Cancelable = cancelable; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Positive] = (text, handler); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Negative] = (text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { _content.Items = items; _content.ItemsHandler = handler; return this; }
-
-            public AlertDialog Create() => new AlertDialog(Context, ThemeResId, _content);
+            public AlertDialog Create() => new AlertDialog(Context, ThemeResId, Content);
         }
     }
 }
