@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms' Android page renderers (not usable here): a page appears when its view is
-// attached to the window and disappears when it is detached; a NavigationPage shows its current page below an
-// AndroidX Toolbar (title, title view, up button, toolbar items); a FlyoutPage shows its detail and, when presented, its
-// flyout above it.
+// attached to the window and disappears when it is detached (see VisualElementRenderer); a NavigationPage shows
+// its current page below an AndroidX Toolbar (title, title view, up button, toolbar items); a FlyoutPage shows its
+// detail and, when presented, its flyout above it.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -34,18 +34,6 @@ namespace Xamarin.Forms.Platform.Android
             if (page != null && (Math.Abs(Context.ToPixels(page.Width) - (r - l)) > 1 || Math.Abs(Context.ToPixels(page.Height) - (b - t)) > 1))
                 page.Layout(new Rectangle(Context.FromPixels(l), Context.FromPixels(t), Context.FromPixels(r - l), Context.FromPixels(b - t)));
             base.OnLayout(changed, l, t, r, b);
-        }
-
-        protected override void OnAttachedToWindow()
-        {
-            base.OnAttachedToWindow();
-            ((IPageController)Element)?.SendAppearing();
-        }
-
-        protected override void OnDetachedFromWindow()
-        {
-            ((IPageController)Element)?.SendDisappearing();
-            base.OnDetachedFromWindow();
         }
     }
 }
@@ -262,18 +250,6 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
                 Platform.GetRenderer(_current)?.UpdateLayout();
         }
 
-        protected override void OnAttachedToWindow()
-        {
-            base.OnAttachedToWindow();
-            ((IPageController)Element)?.SendAppearing();
-        }
-
-        protected override void OnDetachedFromWindow()
-        {
-            ((IPageController)Element)?.SendDisappearing();
-            base.OnDetachedFromWindow();
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -380,18 +356,6 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
                 Platform.GetRenderer(_detail)?.UpdateLayout();
             if (_flyout != null)
                 Platform.GetRenderer(_flyout)?.UpdateLayout();
-        }
-
-        protected override void OnAttachedToWindow()
-        {
-            base.OnAttachedToWindow();
-            ((IPageController)Element)?.SendAppearing();
-        }
-
-        protected override void OnDetachedFromWindow()
-        {
-            ((IPageController)Element)?.SendDisappearing();
-            base.OnDetachedFromWindow();
         }
 
         protected override void Dispose(bool disposing)

@@ -264,6 +264,19 @@ namespace Xamarin.Forms.Platform.Android
                 child.UpdateLayout();
         }
 
+        /// <summary>A page appears when its view is attached to the window and disappears when it is detached.</summary>
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            (Element as IPageController)?.SendAppearing();
+        }
+
+        protected override void OnDetachedFromWindow()
+        {
+            (Element as IPageController)?.SendDisappearing();
+            base.OnDetachedFromWindow();
+        }
+
         #region Children
 
         void HandleChildAdded(object sender, ElementEventArgs e) => AddChild(e.Element);
