@@ -112,6 +112,45 @@ namespace Android.App
         }
     }
 
+    /// <summary>
+    /// Not an Android type: follows an application's activities for the stand-ins that need the one on top
+    /// (Acr.UserDialogs, Xamarin.Essentials' Platform), the activity created or resumed last and not destroyed since.
+    /// </summary>
+    public sealed class StandInActivityTracker : Java.Lang.Object, Application.IActivityLifecycleCallbacks
+    {
+        WeakReference<Activity> _top;
+
+        public Activity TopActivity => _top != null && _top.TryGetTarget(out var activity) ? activity : null;
+
+        void Set(Activity activity) => _top = new WeakReference<Activity>(activity);
+
+        public void OnActivityCreated(Activity activity, Bundle savedInstanceState) => Set(activity);
+
+        public void OnActivityStarted(Activity activity)
+        {
+        }
+
+        public void OnActivityResumed(Activity activity) => Set(activity);
+
+        public void OnActivityPaused(Activity activity)
+        {
+        }
+
+        public void OnActivityStopped(Activity activity)
+        {
+        }
+
+        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
+        {
+        }
+
+        public void OnActivityDestroyed(Activity activity)
+        {
+            if (TopActivity == activity)
+                _top = null;
+        }
+    }
+
     [Register("android/app/Activity", DoNotGenerateAcw = true)]
     public class Activity : ContextThemeWrapper
     {
