@@ -79,13 +79,8 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        static bool IsTablet()
-        {
-            var configuration = (s_context ?? global::Android.App.Application.Context)?.Resources?.Configuration;
-            if (configuration != null && configuration.SmallestScreenWidthDp > 0)
-                return configuration.SmallestScreenWidthDp >= 600;
-            return string.Equals(Environment.GetEnvironmentVariable("STANDIN_SCREEN"), "tablet", StringComparison.OrdinalIgnoreCase);
-        }
+        /// <summary>A tablet by its smallest width, as the stand-in screen (STANDIN_SCREEN) sets it.</summary>
+        static bool IsTablet() => (s_context ?? global::Android.App.Application.Context).Resources.Configuration.SmallestScreenWidthDp >= 600;
 
         static void LoadReferencedAssemblies(params Assembly[] roots)
         {

@@ -59,7 +59,7 @@ namespace Android.OS
     public static class Build
     {
         public static string Manufacturer => "Stand-in";
-        public static string Model => "Stand-in " + (string.Equals(Environment.GetEnvironmentVariable("STANDIN_SCREEN"), "tablet", StringComparison.OrdinalIgnoreCase) ? "Tablet" : "Phone");
+        public static string Model => "Stand-in " + (Android.Content.Res.ScreenSpec.Current.Tablet ? "Tablet" : "Phone");
         public static string Device => "standin";
 
         public static class VERSION
