@@ -10,16 +10,9 @@ namespace Xamarin.Essentials.Implementation
     {
         static Assembly Entry => Assembly.GetEntryAssembly() ?? typeof(AppInfoImplementation).Assembly;
 
-        public string PackageName => Entry.GetName().Name;
-
-        public string Name => Entry.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? PackageName;
-
-        public Version Version => Entry.GetName().Version ?? new Version(0, 0, 0, 0);
+        public string Name => Entry.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? Entry.GetName().Name;
 
         /// <summary>Major.minor.build, as a version name.</summary>
-        public string VersionString => Version.ToString(3);
-
-        /// <summary>The revision, as a build number.</summary>
-        public string BuildString => Math.Max(Version.Revision, 0).ToString();
+        public string VersionString => (Entry.GetName().Version ?? new Version(0, 0, 0, 0)).ToString(3);
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Essentials (not usable here): the stand-in device, an Android phone or tablet
-// (STANDIN_SCREEN) running on this machine, whose name, maker and model are read from the host.
+// Stand-in for Xamarin.Essentials (not usable here): the stand-in device, running on this machine, whose maker
+// and model are read from the host.
 using System;
 using System.IO;
 using Xamarin.Essentials.Interfaces;
@@ -24,16 +24,7 @@ namespace Xamarin.Essentials.Implementation
 
         public string Model => ReadDmi("product_name");
         public string Manufacturer => ReadDmi("sys_vendor");
-        public string Name => Environment.MachineName;
-        public string VersionString => Version.ToString();
-        public Version Version => Environment.OSVersion.Version;
+        public string VersionString => Environment.OSVersion.Version.ToString();
         public DevicePlatform Platform => DevicePlatform.Android;
-
-        public DeviceIdiom Idiom =>
-            string.Equals(Environment.GetEnvironmentVariable("STANDIN_SCREEN"), "tablet", StringComparison.OrdinalIgnoreCase)
-                ? DeviceIdiom.Tablet
-                : DeviceIdiom.Phone;
-
-        public DeviceType DeviceType => DeviceType.Virtual;
     }
 }
