@@ -26,15 +26,7 @@ namespace Mindscape.Raygun4Net
         /// <summary>The client made by Initialize; null before.</summary>
         public static RaygunClient Current { get; private set; }
 
-        public static string LogFilePath
-        {
-            get
-            {
-                var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "BrineVio");
-                Directory.CreateDirectory(folder);
-                return Path.Combine(folder, "raygun.log");
-            }
-        }
+        public static string LogFilePath => Path.Combine(global::Xamarin.Essentials.StandInFolders.AppData, "raygun.log");
 
         public RaygunIdentifierMessage UserInfo { get; set; }
 

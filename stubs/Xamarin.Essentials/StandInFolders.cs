@@ -1,10 +1,11 @@
-// Stand-in for Xamarin.Essentials (not usable here): where the stand-in device keeps the app's data.
+// Stand-in for Xamarin.Essentials (not usable here): where the stand-in device keeps the app's data (also the
+// Raygun stand-in's log).
 using System;
 using System.IO;
 
-namespace Xamarin.Essentials.Implementation
+namespace Xamarin.Essentials
 {
-    internal static class StandInFolders
+    public static class StandInFolders
     {
         /// <summary>The app data folder: LocalApplicationData/BrineVio (on Linux $XDG_DATA_HOME or ~/.local/share).</summary>
         public static string AppData
