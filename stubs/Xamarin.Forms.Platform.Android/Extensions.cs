@@ -19,8 +19,6 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public static AColor ToAndroid(this Color self, Color defaultColor) => self.IsDefault ? defaultColor.ToAndroid() : self.ToAndroid();
-
-        public static Color ToColor(this AColor color) => Color.FromRgba(color.R, color.G, color.B, color.A);
     }
 
     public static class ContextExtensions

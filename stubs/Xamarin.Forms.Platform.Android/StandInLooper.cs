@@ -66,14 +66,6 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Ends the loop for good (the app is finishing).</summary>
         public void Quit() => Looper.MainLooper.Quit();
 
-        /// <summary>Runs every item that is due now, including the ones they post; returns how many ran.</summary>
-        public int RunUntilIdle()
-        {
-            Prepare();
-            ThrowIfNotMainThread();
-            return Looper.MainLooper.RunPending(0);
-        }
-
         /// <summary>
         /// Runs the loop, delayed items included as they fall due, until the condition holds or the timeout passes;
         /// returns whether the condition held.

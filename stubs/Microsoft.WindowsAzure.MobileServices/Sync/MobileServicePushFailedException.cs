@@ -96,12 +96,5 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
             await _context.CancelOperationAsync(Id, TableName, item, discard: false);
             Handled = true;
         }
-
-        /// <summary>Drops the operation and removes the local item.</summary>
-        public async Task CancelAndDiscardItemAsync()
-        {
-            await _context.CancelOperationAsync(Id, TableName, Item, discard: true);
-            Handled = true;
-        }
     }
 }

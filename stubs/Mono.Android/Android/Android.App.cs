@@ -66,14 +66,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnTerminate()
-        {
-        }
-
-        public virtual void OnLowMemory()
-        {
-        }
-
         public virtual void OnConfigurationChanged(Configuration newConfig)
         {
         }
@@ -245,19 +237,6 @@ namespace Android.App
             Window.ContentFrame.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
         }
 
-        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            Window.ContentFrame.RemoveAllViews();
-            Window.ContentFrame.AddView(view, @params);
-        }
-
-        public virtual void SetContentView(int layoutResID)
-        {
-            Window.ContentFrame.RemoveAllViews();
-            LayoutInflater.Inflate(layoutResID, Window.ContentFrame, true);
-        }
-
-        public View FindViewById(int id) => Window.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public virtual void Finish()
@@ -379,7 +358,6 @@ namespace Android.App
 
         public void SetCancelable(bool flag) => Cancelable = flag;
         public virtual void SetTitle(string title) => Title = title;
-        public void SetContentView(View view) => Window.ContentFrame.AddView(view);
 
         public void Show()
         {
@@ -602,12 +580,6 @@ namespace Android.App
                 _channels[channel.Id] = channel;
         }
 
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (_channels)
-                return _channels.TryGetValue(channelId, out var c) ? c : null;
-        }
-
         public void Notify(int id, Notification notification)
         {
             lock (_active)
@@ -618,12 +590,6 @@ namespace Android.App
         {
             lock (_active)
                 _active.Remove(id);
-        }
-
-        public void CancelAll()
-        {
-            lock (_active)
-                _active.Clear();
         }
 
         public Android.Service.Notification.StatusBarNotification[] GetActiveNotifications()

@@ -50,8 +50,6 @@ namespace Android.Content
 
         protected ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public Context BaseContext => _base;
-
         protected virtual void AttachBaseContext(Context @base)
         {
             _base = @base;
@@ -368,18 +366,6 @@ namespace Android.Content.Res
         }
 
         public Stream Open(string fileName) => File.OpenRead(System.IO.Path.Combine(Root, fileName));
-
-        public string[] List(string path)
-        {
-            var dir = System.IO.Path.Combine(Root, path);
-            if (!Directory.Exists(dir))
-                return new string[0];
-            var names = new List<string>();
-            foreach (var entry in Directory.EnumerateFileSystemEntries(dir))
-                names.Add(System.IO.Path.GetFileName(entry));
-            names.Sort(StringComparer.Ordinal);
-            return names.ToArray();
-        }
     }
 
     [Register("android/content/res/Configuration", DoNotGenerateAcw = true)]

@@ -46,19 +46,14 @@ namespace Android.Graphics
         public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF00FF00));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
         public static Color Gray => new Color(unchecked((int)0xFF888888));
         public static Color DarkGray => new Color(unchecked((int)0xFF444444));
-        public static Color LightGray => new Color(unchecked((int)0xFFCCCCCC));
 
         internal SKColor ToSK() => new SKColor(_argb);
 
         public bool Equals(Color other) => _argb == other._argb;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => (int)_argb;
-        public static bool operator ==(Color a, Color b) => a._argb == b._argb;
-        public static bool operator !=(Color a, Color b) => a._argb != b._argb;
         public override string ToString() => "Color [A=" + A + ", R=" + R + ", G=" + G + ", B=" + B + "]";
     }
 
@@ -113,9 +108,6 @@ namespace Android.Graphics
         }
 
         public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom) { }
-
-        public float Width() => Right - Left;
-        public float Height() => Bottom - Top;
 
         public void Set(float left, float top, float right, float bottom)
         {
@@ -186,7 +178,6 @@ namespace Android.Graphics
 
         public int Width => Native.Width;
         public int Height => Native.Height;
-        public bool IsRecycled => _bitmap == null;
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
@@ -528,12 +519,9 @@ namespace Android.Graphics
 
         internal SKPath Native => _path;
 
-        public bool IsEmpty => _path.IsEmpty;
-
         public void MoveTo(float x, float y) => _path.MoveTo(x, y);
         public void LineTo(float x, float y) => _path.LineTo(x, y);
         public void QuadTo(float x1, float y1, float x2, float y2) => _path.QuadTo(x1, y1, x2, y2);
-        public void Close() => _path.Close();
         public void Reset() => _path.Reset();
 
         protected override void Dispose(bool disposing)

@@ -30,8 +30,6 @@ namespace Android.OS
         public void PutParcelable(string key, IParcelable value) => _values[key] = value;
 
         public string GetString(string key) => Get(key) as string;
-        public string[] GetStringArray(string key) => Get(key) as string[];
-        public IParcelable GetParcelable(string key) => Get(key) as IParcelable;
     }
 
     public enum BuildVersionCodes

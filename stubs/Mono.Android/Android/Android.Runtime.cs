@@ -87,8 +87,6 @@ namespace Android.Runtime
 
         public static IntPtr GetObjectClass(IntPtr obj) => JavaWorld.ClassHandle(JavaWorld.ClassNameOf(obj));
 
-        public static IntPtr FindClass(string name) => JavaWorld.ClassHandle(name.Replace('.', '/'));
-
         public static IntPtr NewGlobalRef(IntPtr value) => value;
 
         public static void DeleteGlobalRef(IntPtr value) { }

@@ -144,7 +144,6 @@ namespace Android.Views
         public bool FocusableInTouchMode { get; set; }
         public bool Pressed { get; set; }
         public bool Selected { get; set; }
-        public bool Activated { get; set; }
         public virtual bool Enabled
         {
             get => _enabled;
@@ -275,8 +274,6 @@ namespace Android.Views
                 AttachedWindow?.ScheduleTraversal();
         }
 
-        public void ForceLayout() => _layoutRequested = true;
-
         public void GetWindowVisibleDisplayFrame(Rect outRect)
         {
             var root = RootView;
@@ -359,8 +356,6 @@ namespace Android.Views
 
         public bool Post(Action action) => new Handler(Looper.MainLooper).Post(action);
         public bool Post(Java.Lang.IRunnable action) => new Handler(Looper.MainLooper).Post(action);
-        public bool PostDelayed(Action action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
-        public bool PostDelayed(Java.Lang.IRunnable action, long delayMillis) => new Handler(Looper.MainLooper).PostDelayed(action, delayMillis);
 
         #endregion
 
@@ -378,10 +373,6 @@ namespace Android.Views
         public void SetBackgroundResource(int resid) => _background = resid == 0 ? null : new ResourceDrawable(resid);
 
         public void Invalidate()
-        {
-        }
-
-        public void PostInvalidate()
         {
         }
 
@@ -625,7 +616,6 @@ namespace Android.Views
 
     public static class ViewConfiguration
     {
-        public static int TapTimeout => 100;
         public static int DoubleTapTimeout => 300;
         public static int LongPressTimeout => 400;
         public static int TouchSlopDp => 8;

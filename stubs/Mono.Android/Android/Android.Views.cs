@@ -42,12 +42,9 @@ namespace Android.Views
 
         public MotionEventActions Action { get; set; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
-        public int ActionIndex => 0;
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
         public MetaKeyStates MetaState { get; private set; }
-        public int PointerCount => 1;
-        public int HistorySize => 0;
         public float RawX { get; private set; }
         public float RawY { get; private set; }
         float _x;
@@ -57,8 +54,6 @@ namespace Android.Views
         public float GetY() => _y;
         public float GetX(int pointerIndex) => _x;
         public float GetY(int pointerIndex) => _y;
-        public int GetPointerId(int pointerIndex) => 0;
-        public float GetPressure(int pointerIndex = 0) => 1f;
 
         /// <summary>A new touch event at (x, y) in the coordinates of the view it is dispatched to.</summary>
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState)
@@ -71,12 +66,6 @@ namespace Android.Views
         {
             _x += deltaX;
             _y += deltaY;
-        }
-
-        public void SetLocation(float x, float y)
-        {
-            _x = x;
-            _y = y;
         }
 
         public void Recycle()
@@ -143,8 +132,6 @@ namespace Android.Views
             CheckAlive();
             _globalLayout.Remove(victim);
         }
-
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => RemoveOnGlobalLayoutListener(victim);
 
         public event EventHandler GlobalLayout
         {

@@ -502,14 +502,9 @@ namespace Android.Widget
         public sealed class ScaleType : Java.Lang.Object
         {
             ScaleType() { }
-            public static readonly ScaleType Center = new ScaleType();
             public static readonly ScaleType CenterCrop = new ScaleType();
-            public static readonly ScaleType CenterInside = new ScaleType();
             public static readonly ScaleType FitCenter = new ScaleType();
-            public static readonly ScaleType FitEnd = new ScaleType();
-            public static readonly ScaleType FitStart = new ScaleType();
             public static readonly ScaleType FitXy = new ScaleType();
-            public static readonly ScaleType Matrix = new ScaleType();
         }
     }
 
@@ -739,8 +734,6 @@ namespace Android.Widget
             }
             CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
         }
-
-        public void ClearCheck() => Check(-1);
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 

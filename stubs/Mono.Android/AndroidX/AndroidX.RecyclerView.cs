@@ -235,7 +235,6 @@ namespace AndroidX.RecyclerView.Widget
             }
 
             public void NotifyDataSetChanged() => Each(o => o.OnChanged());
-            public void NotifyItemChanged(int position) => Each(o => o.OnItemRangeChanged(position, 1));
             public void NotifyItemRangeInserted(int positionStart, int itemCount) => Each(o => o.OnItemRangeInserted(positionStart, itemCount));
             public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Each(o => o.OnItemRangeRemoved(positionStart, itemCount));
         }
@@ -252,7 +251,6 @@ namespace AndroidX.RecyclerView.Widget
 
             public View ItemView { get; }
             public int AdapterPosition { get; internal set; } = -1;
-            public int BindingAdapterPosition => AdapterPosition;
             public int ItemViewType { get; internal set; }
             public long ItemId { get; internal set; } = -1;
             internal bool Bound;

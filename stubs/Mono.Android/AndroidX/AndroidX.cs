@@ -344,8 +344,6 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
         public bool Refreshing { get; set; }
 
-        public void SetOnRefreshListener(IOnRefreshListener listener) => _listener = listener;
-
         public event EventHandler Refresh;
 
         float Slop => ViewConfiguration.TouchSlopDp * (Resources?.DisplayMetrics.Density ?? 1f);

@@ -19,7 +19,6 @@ namespace Java.Interop
         }
 
         public IntPtr Handle { get; }
-        public bool IsValid => Handle != IntPtr.Zero;
     }
 
     /// <summary>One JNI argument or result (jvalue).</summary>
@@ -96,12 +95,6 @@ namespace Java.Interop
 
         public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters)
             => Invoke(encodedMember, self, parameters).Z;
-
-        public int InvokeVirtualInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters)
-            => Invoke(encodedMember, self, parameters).I;
-
-        public float InvokeVirtualSingleMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters)
-            => Invoke(encodedMember, self, parameters).F;
 
         public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters)
             => new JniObjectReference(Invoke(encodedMember, self, parameters).L);

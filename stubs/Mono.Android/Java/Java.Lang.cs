@@ -135,8 +135,6 @@ namespace Java.Lang
         public IntPtr Handle => _peer.Handle;
         public JniObjectReference PeerReference => _peer.PeerReference;
         public void Dispose() => _peer.Dispose();
-
-        public static Throwable FromException(System.Exception e) => e as Throwable ?? new Throwable(e.Message, e);
     }
 
     [Register("java/lang/Exception", DoNotGenerateAcw = true)]

@@ -32,15 +32,6 @@ namespace MvvmCross.ViewModels
         }
 
         /// <summary>
-        /// The app start navigates to TViewModel.
-        /// </summary>
-        protected void RegisterAppStart<TViewModel>()
-            where TViewModel : IMvxViewModel
-        {
-            RegisterCustomAppStart<MvxAppStart<TViewModel>>();
-        }
-
-        /// <summary>
         /// The app start is built through the container when it is first resolved, so its
         /// constructor gets the IMvxApplication and IMvxNavigationService.
         /// </summary>

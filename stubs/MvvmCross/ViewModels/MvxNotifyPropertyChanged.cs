@@ -40,11 +40,6 @@ namespace MvvmCross.ViewModels
             return RaisePropertyChanged(((MemberExpression)body).Member.Name);
         }
 
-        public Task RaiseAllPropertiesChanged()
-        {
-            return RaisePropertyChanged(new PropertyChangedEventArgs(string.Empty));
-        }
-
         /// <summary>
         /// Raised at once on the UI thread, otherwise queued there; the task ends when raised.
         /// </summary>
