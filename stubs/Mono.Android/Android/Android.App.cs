@@ -66,14 +66,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnTerminate()
-        {
-        }
-
-        public virtual void OnLowMemory()
-        {
-        }
-
         public virtual void OnConfigurationChanged(Configuration newConfig)
         {
         }
@@ -109,6 +101,45 @@ namespace Android.App
             void OnActivityStopped(Activity activity);
             void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityDestroyed(Activity activity);
+        }
+    }
+
+    /// <summary>
+    /// Not an Android type: follows an application's activities for the stand-ins that need the one on top
+    /// (Acr.UserDialogs, Xamarin.Essentials' Platform), the activity created or resumed last and not destroyed since.
+    /// </summary>
+    public sealed class StandInActivityTracker : Java.Lang.Object, Application.IActivityLifecycleCallbacks
+    {
+        WeakReference<Activity> _top;
+
+        public Activity TopActivity => _top != null && _top.TryGetTarget(out var activity) ? activity : null;
+
+        void Set(Activity activity) => _top = new WeakReference<Activity>(activity);
+
+        public void OnActivityCreated(Activity activity, Bundle savedInstanceState) => Set(activity);
+
+        public void OnActivityStarted(Activity activity)
+        {
+        }
+
+        public void OnActivityResumed(Activity activity) => Set(activity);
+
+        public void OnActivityPaused(Activity activity)
+        {
+        }
+
+        public void OnActivityStopped(Activity activity)
+        {
+        }
+
+        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
+        {
+        }
+
+        public void OnActivityDestroyed(Activity activity)
+        {
+            if (TopActivity == activity)
+                _top = null;
         }
     }
 
@@ -206,19 +237,6 @@ namespace Android.App
             Window.ContentFrame.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
         }
 
-        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            Window.ContentFrame.RemoveAllViews();
-            Window.ContentFrame.AddView(view, @params);
-        }
-
-        public virtual void SetContentView(int layoutResID)
-        {
-            Window.ContentFrame.RemoveAllViews();
-            LayoutInflater.Inflate(layoutResID, Window.ContentFrame, true);
-        }
-
-        public View FindViewById(int id) => Window.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public virtual void Finish()
@@ -340,7 +358,6 @@ namespace Android.App
 
         public void SetCancelable(bool flag) => Cancelable = flag;
         public virtual void SetTitle(string title) => Title = title;
-        public void SetContentView(View view) => Window.ContentFrame.AddView(view);
 
         public void Show()
         {
@@ -422,6 +439,28 @@ namespace Android.App
         public readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> Buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
     }
 
+    /// <summary>What the framework's and AppCompat's AlertDialog builders share: they fill an alert's content.</summary>
+    public abstract class AlertDialogBuilder<TBuilder> : Java.Lang.Object where TBuilder : AlertDialogBuilder<TBuilder>
+    {
+        internal AlertDialogBuilder(Context context, int themeResId)
+        {
+            Context = context;
+            ThemeResId = themeResId;
+        }
+
+        public Context Context { get; }
+        internal int ThemeResId { get; }
+        internal AlertContent Content { get; } = new AlertContent();
+
+        public TBuilder SetTitle(string title) { Content.Title = title; return (TBuilder)this; }
+        public TBuilder SetMessage(string message) { Content.Message = message; return (TBuilder)this; }
+        public TBuilder SetCancelable(bool cancelable) { Content.Cancelable = cancelable; return (TBuilder)this; }
+        public TBuilder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { Content.Buttons[DialogButtonType.Positive] = (text, handler); return (TBuilder)this; }
+        public TBuilder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { Content.Buttons[DialogButtonType.Negative] = (text, handler); return (TBuilder)this; }
+        public TBuilder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { Content.Buttons[DialogButtonType.Neutral] = (text, handler); return (TBuilder)this; }
+        public TBuilder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { Content.Items = items; Content.ItemsHandler = handler; return (TBuilder)this; }
+    }
+
     [Register("android/app/AlertDialog", DoNotGenerateAcw = true)]
     public class AlertDialog : Dialog
     {
@@ -457,30 +496,13 @@ namespace Android.App
             Dismiss();
         }
 
-        public class Builder : Java.Lang.Object
+        public class Builder : AlertDialogBuilder<Builder>
         {
-            readonly AlertContent _content = new AlertContent();
-
             public Builder(Context context) : this(context, 0) { }
 
-            public Builder(Context context, int themeResId)
-            {
-                Context = context;
-                ThemeResId = themeResId;
-            }
+            public Builder(Context context, int themeResId) : base(context, themeResId) { }
 
-            public Context Context { get; }
-            int ThemeResId { get; }
-
-            public Builder SetTitle(string title) { _content.Title = title; return this; }
-            public Builder SetMessage(string message) { _content.Message = message; return this; }
-            public Builder SetCancelable(bool cancelable) { _content.Cancelable = cancelable; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Positive] = (text, handler); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Negative] = (text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _content.Buttons[DialogButtonType.Neutral] = (text, handler); return this; }
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { _content.Items = items; _content.ItemsHandler = handler; return this; }
-
-            public AlertDialog Create() => new AlertDialog(Context, ThemeResId, _content);
+            public AlertDialog Create() => new AlertDialog(Context, ThemeResId, Content);
         }
     }
 
@@ -558,12 +580,6 @@ namespace Android.App
                 _channels[channel.Id] = channel;
         }
 
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (_channels)
-                return _channels.TryGetValue(channelId, out var c) ? c : null;
-        }
-
         public void Notify(int id, Notification notification)
         {
             lock (_active)
@@ -574,12 +590,6 @@ namespace Android.App
         {
             lock (_active)
                 _active.Remove(id);
-        }
-
-        public void CancelAll()
-        {
-            lock (_active)
-                _active.Clear();
         }
 
         public Android.Service.Notification.StatusBarNotification[] GetActiveNotifications()

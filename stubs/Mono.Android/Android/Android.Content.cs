@@ -50,8 +50,6 @@ namespace Android.Content
 
         protected ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public Context BaseContext => _base;
-
         protected virtual void AttachBaseContext(Context @base)
         {
             _base = @base;
@@ -87,9 +85,8 @@ namespace Android.Content
         /// <summary>The package the app's manifest names (once its application is made), else the entry program's name.</summary>
         public static string PackageName => _manifestPackage ?? System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";
 
-        /// <summary>The manifest's versionName, versionCode and application label (its @string resolved).</summary>
+        /// <summary>The manifest's versionName and application label (its @string resolved).</summary>
         internal static string VersionName, Label;
-        internal static int VersionCode;
 
         /// <summary>Reads the package name, version and label from the AndroidManifest.xml embedded in the assembly of the [Application] class.</summary>
         internal static void ReadManifest(System.Reflection.Assembly assembly)
@@ -101,7 +98,6 @@ namespace Android.Content
             System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
             _manifestPackage = root.Attribute("package")?.Value;
             VersionName = root.Attribute(android + "versionName")?.Value;
-            int.TryParse(root.Attribute(android + "versionCode")?.Value, out VersionCode);
             Label = ResourceTable.ResolveText(assembly, root.Element("application")?.Attribute(android + "label")?.Value);
         }
         public static PackageManager PackageManager { get; } = new PackageManager();
@@ -378,18 +374,6 @@ namespace Android.Content.Res
         }
 
         public Stream Open(string fileName) => File.OpenRead(System.IO.Path.Combine(Root, fileName));
-
-        public string[] List(string path)
-        {
-            var dir = System.IO.Path.Combine(Root, path);
-            if (!Directory.Exists(dir))
-                return new string[0];
-            var names = new List<string>();
-            foreach (var entry in Directory.EnumerateFileSystemEntries(dir))
-                names.Add(System.IO.Path.GetFileName(entry));
-            names.Sort(StringComparer.Ordinal);
-            return names.ToArray();
-        }
     }
 
     [Register("android/content/res/Configuration", DoNotGenerateAcw = true)]
@@ -494,7 +478,6 @@ namespace Android.Content.PM
         {
             PackageName = packageName,
             VersionName = Device.VersionName,
-            VersionCode = Device.VersionCode,
             ApplicationInfo = new ApplicationInfo(Device.Label),
         };
     }
@@ -503,7 +486,6 @@ namespace Android.Content.PM
     {
         public string PackageName { get; set; }
         public string VersionName { get; set; }
-        public int VersionCode { get; set; }
         public ApplicationInfo ApplicationInfo { get; set; }
     }
 

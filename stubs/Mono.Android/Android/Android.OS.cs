@@ -30,8 +30,6 @@ namespace Android.OS
         public void PutParcelable(string key, IParcelable value) => _values[key] = value;
 
         public string GetString(string key) => Get(key) as string;
-        public string[] GetStringArray(string key) => Get(key) as string[];
-        public IParcelable GetParcelable(string key) => Get(key) as IParcelable;
     }
 
     public enum BuildVersionCodes
@@ -59,7 +57,7 @@ namespace Android.OS
     public static class Build
     {
         public static string Manufacturer => "Stand-in";
-        public static string Model => "Stand-in " + (string.Equals(Environment.GetEnvironmentVariable("STANDIN_SCREEN"), "tablet", StringComparison.OrdinalIgnoreCase) ? "Tablet" : "Phone");
+        public static string Model => "Stand-in " + (Android.Content.Res.ScreenSpec.Current.Tablet ? "Tablet" : "Phone");
         public static string Device => "standin";
 
         public static class VERSION

@@ -7,14 +7,10 @@ namespace Xamarin.Essentials
 {
     public static class AppInfo
     {
-        static PackageInfo Info => Application.Context.PackageManager.GetPackageInfo(PackageName, PackageInfoFlags.MetaData);
-
-        public static string PackageName => Application.Context.PackageName;
+        static PackageInfo Info => Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, PackageInfoFlags.MetaData);
 
         public static string Name => Info.ApplicationInfo.LoadLabel(Application.Context.PackageManager);
 
         public static string VersionString => Info.VersionName;
-
-        public static string BuildString => Info.VersionCode.ToString();
     }
 }
