@@ -13,8 +13,6 @@ namespace MvvmCross.Forms.Presenters
     {
         Application FormsApplication { get; set; }
 
-        IMvxFormsPagePresenter FormsPagePresenter { get; set; }
-
         /// <summary>
         /// Brings the platform view that hosts the Forms pages to the front.
         /// </summary>
@@ -28,7 +26,6 @@ namespace MvvmCross.Forms.Presenters
 
     public interface IMvxFormsPagePresenter : IMvxAttributeViewPresenter
     {
-        IMvxFormsViewPresenter PlatformPresenter { get; set; }
     }
 
     public class MvxFormsViewPresenter : IMvxFormsViewPresenter

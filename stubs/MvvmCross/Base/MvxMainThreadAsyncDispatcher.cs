@@ -9,8 +9,6 @@ namespace MvvmCross.Base
 {
     public interface IMvxMainThreadAsyncDispatcher
     {
-        bool IsOnMainThread { get; }
-
         /// <summary>
         /// Runs the action at once when already on the UI thread, otherwise queues it there. The task
         /// ends when the action has run.

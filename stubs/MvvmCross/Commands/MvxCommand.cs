@@ -11,7 +11,6 @@ namespace MvvmCross.Commands
 {
     public interface IMvxCommand : ICommand
     {
-        void RaiseCanExecuteChanged();
     }
 
     public interface IMvxAsyncCommand : IMvxCommand

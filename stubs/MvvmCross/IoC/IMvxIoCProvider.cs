@@ -6,17 +6,9 @@ namespace MvvmCross.IoC
 {
     public interface IMvxIoCProvider
     {
-        bool CanResolve<T>() where T : class;
-
-        bool CanResolve(Type type);
-
         T Resolve<T>() where T : class;
 
-        object Resolve(Type type);
-
         bool TryResolve<T>(out T resolved) where T : class;
-
-        bool TryResolve(Type type, out object resolved);
 
         /// <summary>
         /// Resolves a type registered as a singleton (instance or lazy); throws for other kinds.
@@ -50,7 +42,5 @@ namespace MvvmCross.IoC
         /// </summary>
         void RegisterSingleton<TInterface>(Func<TInterface> theConstructor)
             where TInterface : class;
-
-        void RegisterSingleton(Type interfaceType, object theObject);
     }
 }

@@ -79,10 +79,6 @@ namespace MvvmCross.IoC
             return provider;
         }
 
-        public bool CanResolve<T>() where T : class => CanResolve(typeof(T));
-
-        public bool CanResolve(Type type) => FindRegistration(type) != null;
-
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
         public object Resolve(Type type)

@@ -28,11 +28,6 @@ namespace MvvmCross.Presenters
 
     public interface IMvxAttributeViewPresenter : IMvxViewPresenter
     {
-        IDictionary<Type, MvxPresentationAttributeAction> AttributeTypesToActionsDictionary { get; }
-
-        void RegisterAttributeTypes();
-
-        MvxBasePresentationAttribute CreatePresentationAttribute(Type viewModelType, Type viewType);
     }
 
     public abstract class MvxAttributeViewPresenter : IMvxAttributeViewPresenter
@@ -121,9 +116,6 @@ namespace MvvmCross.Presenters.Attributes
 {
     public interface IMvxPresentationAttribute
     {
-        Type ViewType { get; set; }
-
-        Type ViewModelType { get; set; }
     }
 
     public abstract class MvxBasePresentationAttribute : Attribute, IMvxPresentationAttribute

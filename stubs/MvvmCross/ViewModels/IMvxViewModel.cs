@@ -57,6 +57,5 @@ namespace MvvmCross.ViewModels
     /// </summary>
     public interface IMvxBundle
     {
-        IDictionary<string, string> Data { get; }
     }
 }

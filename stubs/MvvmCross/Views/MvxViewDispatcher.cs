@@ -19,7 +19,6 @@ namespace MvvmCross.Views
     public interface IMvxView<TViewModel> : IMvxView
         where TViewModel : class, IMvxViewModel
     {
-        new TViewModel ViewModel { get; set; }
     }
 
     public interface IMvxViewDispatcher
@@ -60,8 +59,6 @@ namespace MvvmCross.Views
 
     public interface IMvxViewsContainer
     {
-        void Add(Type viewModelType, Type viewType);
-
         void AddAll(IDictionary<Type, Type> viewModelViewLookup);
 
         Type GetViewType(Type viewModelType);

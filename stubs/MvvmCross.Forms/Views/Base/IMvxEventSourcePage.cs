@@ -7,14 +7,9 @@ namespace MvvmCross.Forms.Views.Base
     public interface IMvxEventSourceElement
     {
         event EventHandler BindingContextChangedCalled;
-
-        event EventHandler ParentSetCalled;
     }
 
     public interface IMvxEventSourcePage : IMvxEventSourceElement
     {
-        event EventHandler AppearingCalled;
-
-        event EventHandler DisappearingCalled;
     }
 }
