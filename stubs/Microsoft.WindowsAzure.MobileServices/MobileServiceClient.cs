@@ -18,11 +18,6 @@ namespace Microsoft.WindowsAzure.MobileServices
 {
     public interface IMobileServiceClient : IDisposable
     {
-        Uri MobileAppUri { get; }
-
-        IMobileServiceSyncContext SyncContext { get; }
-
-        IMobileServiceSyncTable<T> GetSyncTable<T>();
     }
 
     public class MobileServiceClient : IMobileServiceClient

@@ -26,10 +26,6 @@ namespace Microsoft.WindowsAzure.MobileServices
     /// </summary>
     internal interface IQuerySource
     {
-        string TableName { get; }
-
-        Type ItemType { get; }
-
         MobileServiceClient Client { get; }
 
         /// <summary>The constant that stands for the rows in every query built on this table.</summary>

@@ -18,10 +18,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 {
     public interface IMobileServiceSyncContext
     {
-        IMobileServiceLocalStore Store { get; }
-
-        bool IsInitialized { get; }
-
         /// <summary>Number of queued operations not yet accepted by the server.</summary>
         long PendingOperations { get; }
 

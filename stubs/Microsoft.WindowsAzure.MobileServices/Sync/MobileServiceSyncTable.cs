@@ -12,10 +12,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 {
     public interface IMobileServiceSyncTable<T>
     {
-        string TableName { get; }
-
-        MobileServiceClient MobileServiceClient { get; }
-
         IMobileServiceTableQuery<T> CreateQuery();
 
         IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate);
@@ -64,8 +60,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         public MobileServiceClient MobileServiceClient { get; }
 
         #region IQuerySource
-
-        Type IQuerySource.ItemType => typeof(T);
 
         MobileServiceClient IQuerySource.Client => MobileServiceClient;
 
