@@ -20,10 +20,6 @@ namespace Xamarin.Forms.Platform.Android
 
         AView View { get; }
 
-        event EventHandler<VisualElementChangedEventArgs> ElementChanged;
-
-        event EventHandler<PropertyChangedEventArgs> ElementPropertyChanged;
-
         SizeRequest GetDesiredSize(int widthConstraint, int heightConstraint);
 
         void SetElement(VisualElement element);
@@ -44,18 +40,10 @@ namespace Xamarin.Forms.Platform.Android
         public TElement OldElement { get; private set; }
     }
 
-    public class VisualElementChangedEventArgs : ElementChangedEventArgs<VisualElement>
-    {
-        public VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : base(oldElement, newElement)
-        {
-        }
-    }
-
     public abstract class VisualElementRenderer<TElement> : ViewGroup, IVisualElementRenderer, IEffectControlProvider
         where TElement : VisualElement
     {
         readonly List<IVisualElementRenderer> _childRenderers = new List<IVisualElementRenderer>();
-        EventHandler<VisualElementChangedEventArgs> _elementChangedHandlers;
         bool _listeningTaps;
         int _tapCount;
         long _lastTap;
@@ -80,14 +68,6 @@ namespace Xamarin.Forms.Platform.Android
         public IReadOnlyList<IVisualElementRenderer> ChildRenderers => _childRenderers;
 
         public event EventHandler<ElementChangedEventArgs<TElement>> ElementChanged;
-
-        public event EventHandler<PropertyChangedEventArgs> ElementPropertyChanged;
-
-        event EventHandler<VisualElementChangedEventArgs> IVisualElementRenderer.ElementChanged
-        {
-            add { _elementChangedHandlers += value; }
-            remove { _elementChangedHandlers -= value; }
-        }
 
         void IVisualElementRenderer.SetElement(VisualElement element)
         {
@@ -155,8 +135,6 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
-            var args = new VisualElementChangedEventArgs(e.OldElement, e.NewElement);
-            _elementChangedHandlers?.Invoke(this, args);
             ElementChanged?.Invoke(this, e);
         }
 
@@ -170,8 +148,6 @@ namespace Xamarin.Forms.Platform.Android
                 UpdateIsEnabled();
             else if (e.PropertyName == VisualElement.OpacityProperty.PropertyName)
                 Alpha = (float)Element.Opacity;
-
-            ElementPropertyChanged?.Invoke(this, e);
         }
 
         void HandlePropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -99,7 +99,6 @@ namespace Android.App
             void OnActivityResumed(Activity activity);
             void OnActivityPaused(Activity activity);
             void OnActivityStopped(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityDestroyed(Activity activity);
         }
     }
@@ -129,10 +128,6 @@ namespace Android.App
         }
 
         public void OnActivityStopped(Activity activity)
-        {
-        }
-
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState)
         {
         }
 
@@ -417,8 +412,6 @@ namespace Android.App
             if (Cancelable)
                 Cancel();
         }
-
-        void IDialogInterface.Dismiss() => Dismiss();
     }
 
     public enum DialogButtonType

@@ -218,7 +218,6 @@ namespace Android.Content
 
     public interface IDialogInterface : IJavaObject
     {
-        void Dismiss();
     }
 
     public class DialogClickEventArgs : EventArgs

@@ -31,12 +31,10 @@ namespace Android.Text
 
     public interface ISpannable : ISpanned
     {
-        void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
     }
 
     public interface IEditable : ISpannable
     {
-        IEditable Append(ICharSequence text);
     }
 
     /// <summary>Text with spans (style objects over ranges).</summary>
@@ -46,8 +44,6 @@ namespace Android.Text
         protected readonly List<(Java.Lang.Object What, int Start, int End, SpanTypes Flags)> Spans = new List<(Java.Lang.Object, int, int, SpanTypes)>();
 
         public int Length() => Chars.Length;
-        public char CharAt(int index) => Chars[index];
-        public ICharSequence SubSequenceFormatted(int start, int end) => new Java.Lang.String(Chars.ToString(start, end - start));
         public override string ToString() => Chars.ToString();
         public IEnumerator<char> GetEnumerator() => Chars.ToString().GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

@@ -24,7 +24,6 @@ namespace Android.Views
 
     public interface IViewParent : IJavaObject
     {
-        IViewParent Parent { get; }
         void RequestLayout();
         bool IsLayoutRequested { get; }
         void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
@@ -828,8 +827,6 @@ namespace Android.Views
             _disallowIntercept = disallowIntercept;
             Parent?.RequestDisallowInterceptTouchEvent(disallowIntercept);
         }
-
-        IViewParent IViewParent.Parent => Parent;
 
         public override bool DispatchTouchEvent(MotionEvent e)
         {

@@ -310,10 +310,8 @@ namespace Android.Views
         public interface IOnGestureListener : IJavaObject
         {
             bool OnDown(MotionEvent e);
-            bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
             void OnLongPress(MotionEvent e);
             bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
-            void OnShowPress(MotionEvent e);
             bool OnSingleTapUp(MotionEvent e);
         }
 
@@ -329,10 +327,8 @@ namespace Android.Views
         public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
         {
             public virtual bool OnDown(MotionEvent e) => false;
-            public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
             public virtual void OnLongPress(MotionEvent e) { }
             public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
-            public virtual void OnShowPress(MotionEvent e) { }
             public virtual bool OnSingleTapUp(MotionEvent e) => false;
             public virtual bool OnDoubleTap(MotionEvent e) => false;
             public virtual bool OnDoubleTapEvent(MotionEvent e) => false;
@@ -506,29 +502,19 @@ namespace Android.Views
     public interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
-        int GroupId { get; }
-        int Order { get; }
         Java.Lang.ICharSequence TitleFormatted { get; }
-        Drawable Icon { get; }
         bool IsChecked { get; }
         bool IsEnabled { get; }
         bool IsVisible { get; }
         IMenuItem SetIcon(Drawable icon);
-        IMenuItem SetIcon(int iconRes);
-        IMenuItem SetTitle(string title);
         IMenuItem SetChecked(bool @checked);
         IMenuItem SetEnabled(bool enabled);
-        IMenuItem SetVisible(bool visible);
     }
 
     public interface IMenu : IJavaObject
     {
-        int Size();
-        IMenuItem GetItem(int index);
-        IMenuItem FindItem(int id);
         IMenuItem Add(int groupId, int itemId, int order, Java.Lang.ICharSequence title);
         IMenuItem Add(int groupId, int itemId, int order, string title);
-        void RemoveItem(int id);
         void Clear();
     }
 
@@ -556,12 +542,6 @@ namespace Android.Views
         }
 
         public IMenuItem Add(int groupId, int itemId, int order, string title) => Add(groupId, itemId, order, new Java.Lang.String(title));
-
-        public void RemoveItem(int id)
-        {
-            _items.RemoveAll(i => i.ItemId == id);
-            OnChanged();
-        }
 
         public void Clear()
         {
@@ -594,11 +574,8 @@ namespace Android.Views
             public bool IsVisible { get; private set; } = true;
 
             public IMenuItem SetIcon(Drawable icon) { Icon = icon; _menu.OnChanged(); return this; }
-            public IMenuItem SetIcon(int iconRes) { Icon = new ResourceDrawable(iconRes); _menu.OnChanged(); return this; }
-            public IMenuItem SetTitle(string title) { TitleFormatted = new Java.Lang.String(title); _menu.OnChanged(); return this; }
             public IMenuItem SetChecked(bool @checked) { IsChecked = @checked; _menu.OnChanged(); return this; }
             public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; _menu.OnChanged(); return this; }
-            public IMenuItem SetVisible(bool visible) { IsVisible = visible; _menu.OnChanged(); return this; }
             public override string ToString() => TitleFormatted?.ToString();
         }
     }

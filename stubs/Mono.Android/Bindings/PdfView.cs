@@ -23,7 +23,6 @@ namespace Pdfium.Viewer.Listener
 
     public interface IOnPageErrorListener : IJavaObject
     {
-        void OnPageError(int page, Java.Lang.Throwable t);
     }
 }
 

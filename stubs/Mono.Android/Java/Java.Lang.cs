@@ -77,8 +77,6 @@ namespace Java.Lang
     public interface ICharSequence : IJavaObject, IDisposable, IJavaPeerable, IEnumerable<char>
     {
         int Length();
-        char CharAt(int index);
-        ICharSequence SubSequenceFormatted(int start, int end);
         string ToString();
     }
 
@@ -93,8 +91,6 @@ namespace Java.Lang
         }
 
         public int Length() => _value.Length;
-        public char CharAt(int index) => _value[index];
-        public ICharSequence SubSequenceFormatted(int start, int end) => new String(_value.Substring(start, end - start));
         public override string ToString() => _value;
         public IEnumerator<char> GetEnumerator() => _value.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
