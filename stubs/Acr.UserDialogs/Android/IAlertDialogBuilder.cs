@@ -6,8 +6,5 @@ namespace Acr.UserDialogs.Builders
 {
     public interface IAlertDialogBuilder<in T>
     {
-        Dialog Build(Activity activity, T config);
-
-        Dialog Build(AppCompatActivity activity, T config);
     }
 }

@@ -7,8 +7,6 @@ namespace Rg.Plugins.Popup.Animations
 {
     public interface IPopupAnimation
     {
-        uint DurationIn { get; set; }
-        uint DurationOut { get; set; }
     }
 
     public class MoveAnimation : IPopupAnimation
