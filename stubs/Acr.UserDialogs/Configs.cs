@@ -11,7 +11,6 @@ namespace Acr.UserDialogs
         public string Message { get; set; }
         public string OkText { get; set; } = "OK";
         public Action OnAction { get; set; }
-        public int? AndroidStyleId { get; set; }
     }
 
     public class ConfirmConfig
@@ -43,7 +42,6 @@ namespace Acr.UserDialogs
         public ActionSheetOption Cancel { get; set; }
         public ActionSheetOption Destructive { get; set; }
         public IList<ActionSheetOption> Options { get; } = new List<ActionSheetOption>();
-        public int? AndroidStyleId { get; set; }
 
         public ActionSheetConfig Add(string text, Action action = null)
         {
