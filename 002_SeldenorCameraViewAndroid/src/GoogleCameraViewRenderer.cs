@@ -237,9 +237,9 @@ namespace Seldenor.CameraView.Android
                 // camera after a pause or dispose.
                 _cameraStartHandler.RemoveCallbacks(_cameraStartRunnable);
 
-                // Stops the camera only when some renderer holds the instance, and then clears it
+                // Stops the camera only when this renderer holds the instance, and then clears it
                 // so a later start can succeed.
-                if (Instance != null)
+                if (Instance == this)
                 {
                     Log.Debug("GoogleCameraView", "RemoveCameraView");
                     _cameraView.Stop();

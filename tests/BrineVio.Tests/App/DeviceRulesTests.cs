@@ -5,6 +5,8 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using Android.App;
+using Android.Content;
 using BrineVio.Core.Adapters;
 using BrineVio.Core.Models.Dialogs;
 using BrineVio.Core.ViewModels.Projects.MeasurementData;
@@ -15,10 +17,13 @@ using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using Rg.Plugins.Popup.Services;
+using Seldenor.CameraView.Android;
 using Xamarin.Essentials;
 using Xamarin.Essentials.Interfaces;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using static BrineVio.Core.Views.PulsatorView;
+using CameraView = Seldenor.CameraView.Core.CameraView;
 
 namespace BrineVio.Tests.App
 {
@@ -97,6 +102,28 @@ namespace BrineVio.Tests.App
 
             Assert.Equal(new[] { "check Camera" }, _device.Calls);
             Assert.Empty(_dialogs.Toasts);
+        });
+
+        [Fact]
+        public void ASecondCameraViewLeavesTheCameraToTheFirst() => AppFixture.Run(async () =>
+        {
+            PicturesPage(camera: true);
+            var instrumentation = new Instrumentation();
+            var activity = instrumentation.NewActivity(typeof(Activity), (Application)Application.Context, new Intent("android.intent.action.MAIN"));
+            instrumentation.CallActivityOnCreate(activity, null);
+            async Task<IVisualElementRenderer> Camera()
+            {
+                var renderer = Xamarin.Forms.Platform.Android.Platform.CreateRendererWithContext(new CameraView(), activity);
+                renderer.View.Layout(0, 0, 400, 300);
+                await Task.Delay(700);
+                return renderer;
+            }
+
+            var first = await Camera();
+            (await Camera()).Dispose();
+
+            Assert.Same(first, GoogleCameraViewRenderer.Instance);
+            first.Dispose();
         });
 
         private MeasurementPicturesViewModel PicturesPage(bool camera = false)
