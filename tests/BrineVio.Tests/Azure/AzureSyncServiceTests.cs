@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Azure.Storage;
 using Azure.Storage.Blobs;
 using BrineVio.Core.AResources.Constants;
+using BrineVio.Core.Models.Azure;
 using BrineVio.Tests.Support;
 using Xunit;
 
@@ -93,6 +94,26 @@ namespace BrineVio.Tests.Azure
                 Assert.Equal(2, await Pending(app));
                 Assert.Equal(3.5m, (await app.Projects.GetProjectDataAsync("D1")).Ist);
                 Assert.False(app.Indicator.IsRunning);
+            }
+        }
+
+        [Fact]
+        public async Task PictureRowsArePulledOnlyWhenTheirTableIsAsked()
+        {
+            using (var app = new AzureApp(Seed))
+            {
+                using (var client = new HttpClient())
+                {
+                    var body = new StringContent(@"{""id"":""I1"",""project_data_id"":""D1"",""project_data_nr"":""10"",""filename"":""a.jpg"",""prj_mysorbauser"":""u1"",""prj_kdnr"":""4711"",""prj_domain"":""DOM1""}",
+                        Encoding.UTF8, "application/json");
+                    (await client.PostAsync(app.Tables.BaseUrl + "/tables/project_pictures", body)).EnsureSuccessStatusCode();
+                }
+                var pictures = await app.EasyTables.GetTableAsync<ProjectPictureTableModel>();
+
+                Assert.True((await app.Sync.SyncTablesAsync(app.Filter, typeof(ProjectDataTableModel))).IsSuccess);
+                Assert.Empty(await pictures.CreateQuery().ToListAsync());
+                Assert.True((await app.Sync.SyncTablesAsync(app.Filter, typeof(ProjectPictureTableModel))).IsSuccess);
+                Assert.Equal("a.jpg", Assert.Single(await pictures.CreateQuery().ToListAsync()).FileName);
             }
         }
 
