@@ -58,15 +58,15 @@ namespace BrineVio.Tests.Rules
         }
 
         [Fact]
-        public void BackspaceAndSignToggleDoNotRecompute()
+        public void BackspaceAndSignToggleRecompute()
         {
             var engine = Press("1 2 <");
             Assert.Equal("1", engine.CalculationText);
-            Assert.Equal("12.000", engine.ResultText);
+            Assert.Equal("1.000", engine.ResultText);
 
             engine = Press("1 2 + 3 4 ±");
             Assert.Equal("12 + -34", engine.CalculationText);
-            Assert.Equal("46.000", engine.ResultText);
+            Assert.Equal("-22.000", engine.ResultText);
         }
 
         [Fact]

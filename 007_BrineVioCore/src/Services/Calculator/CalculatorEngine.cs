@@ -249,8 +249,8 @@ namespace BrineVio.Core.Services.Calculator
         }
 
         /// <summary>
-        /// Removes the last key and rebuilds the text here. It returns false so the Backspace key
-        /// itself is not recorded.
+        /// Removes the last key and rebuilds the text and the result here. It returns false so the
+        /// Backspace key itself is not recorded.
         /// </summary>
         private bool OnBackspaceKeyPressed()
         {
@@ -258,6 +258,7 @@ namespace BrineVio.Core.Services.Calculator
             {
                 RemoveLastKeyPressed();
                 GenerateCalculationText();
+                Calculate();
             }
                 
             return false;
@@ -372,6 +373,7 @@ namespace BrineVio.Core.Services.Calculator
                 // The list was already changed in place, so this returns false to keep the key
                 // from being added again.
                 GenerateCalculationText();
+                Calculate();
                 return false;
             }
             return true;
