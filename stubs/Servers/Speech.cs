@@ -21,7 +21,8 @@ namespace Servers
             {
                 if (string.IsNullOrEmpty(request.Headers["Ocp-Apim-Subscription-Key"]))
                 {
-                    return Results.StatusCode(401);
+                    return Results.Json(new JsonObject { ["error"] = new JsonObject { ["code"] = "401",
+                        ["message"] = "Access denied due to invalid subscription key or wrong API endpoint." } }, statusCode: 401);
                 }
                 var token = Guid.NewGuid().ToString("N");
                 Tokens[token] = true;

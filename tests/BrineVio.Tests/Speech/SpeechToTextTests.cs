@@ -2,14 +2,17 @@ using System;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using BrineVio.Core.Services.CognitiveApi;
 using BrineVio.Core.Services.Speech;
+using BrineVio.Droid.Adapters;
 using BrineVio.Tests.Support;
+using Microsoft.Extensions.Logging.Abstractions;
 using MvvmCross;
 using Xunit;
 
 namespace BrineVio.Tests.Speech
 {
-    /// <summary>Speech-to-text through SpeechToTextService, wired by the app's Setup: the microphone hears silence, the speech server answers.</summary>
+    /// <summary>Speech-to-text through SpeechToTextService, wired by the app's Setup: the microphone hears silence, the speech server answers; its token refused.</summary>
     public class SpeechToTextTests : IDisposable
     {
         private readonly StandInProcess _server = StandInProcess.Servers("--speech", "true");
@@ -39,5 +42,16 @@ namespace BrineVio.Tests.Speech
             Assert.Null(await stt.StopAndRecognizeAsync());
             Assert.Equal("NoMatch", stt.Error);
         });
+
+        [Fact]
+        public async Task ARefusedTokenRequestLeavesNoToken()
+        {
+            var auth = new CognitiveApiAuthenticationService(new NativeHttpAdapter(), NullLogger<CognitiveApiAuthenticationService>.Instance,
+                "", _server.BaseUrl + "/sts/v1.0");
+
+            await auth.InitializeAsync();
+
+            Assert.Null(auth.AccessToken);
+        }
     }
 }

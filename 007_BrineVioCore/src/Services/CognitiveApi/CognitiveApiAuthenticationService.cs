@@ -123,7 +123,9 @@ namespace BrineVio.Core.Services.CognitiveApi
 
             var content = new StringContent(string.Empty);
             var response = await _httpClient.PostAsync(uriBuilder.Uri.AbsoluteUri, content);
-            // The response body is used as the token text exactly as received.
+            // A non-success status throws, so an error body never becomes the token. Otherwise the
+            // response body is used as the token text exactly as received.
+            response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
         }
     }
