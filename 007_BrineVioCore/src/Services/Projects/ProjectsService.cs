@@ -158,6 +158,7 @@ namespace BrineVio.Core.Services.Projects
                 catch (Exception ex)
                 {
                     _log.LogError(ex, "Cannot create a new measurement data");
+                    rvalue = null;
                 }
 
                 return rvalue;
