@@ -147,5 +147,18 @@ namespace BrineVio.Tests.Azure
                 Assert.DoesNotContain(added.FileName, await app.ServerAsync("/tables/project_pictures"));
             }
         }
+
+        [Fact]
+        public async Task APictureThatCannotBeCopiedKeepsItsOriginal()
+        {
+            using (var app = new AzureApp())
+            {
+                var source = Path.Combine(Repo.TempFolder(), "camera.jpg");
+                File.WriteAllBytes(source, new byte[] { 0xFF, 0xD8, 1, 2, 3 });
+
+                Assert.Null(await app.Pictures.AddPictureToMeasurementDataAsync("10", "D1", source, () => throw new IOException("cannot be read"), true));
+                Assert.True(File.Exists(source));
+            }
+        }
     }
 }

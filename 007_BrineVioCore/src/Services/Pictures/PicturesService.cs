@@ -99,13 +99,15 @@ namespace BrineVio.Core.Services.Pictures
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, "Cannot save a picture to local storage");
-                    // Callers get null, not an exception, when the copy fails.
+                    // Callers get null, not an exception, when the copy fails, and the source file
+                    // is kept.
+                    deleteOriginal = false;
                     return null;
                 }
                 finally
                 {
-                    // This runs whether or not the copy succeeded, so with deleteOriginal set the
-                    // source file is deleted in both cases.
+                    // The catch clears deleteOriginal, so the source file is deleted only after a
+                    // successful copy.
                     try
                     {
                         if (deleteOriginal)
