@@ -1,6 +1,7 @@
 namespace BrineVio.Core.Helpers
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using BrineVio.Core.Adapters;
     using Xamarin.Essentials.Interfaces;
@@ -23,12 +24,12 @@ namespace BrineVio.Core.Helpers
         /// </summary>
         IDictionary<string, object> Table(string sharedName = "")
         {
-            // The lock covers finding and creating a table, not the reads and writes done on it
-            // afterwards.
+            // The lock covers finding and creating a table; the reads and writes done on it
+            // afterwards are safe across threads because each table is a concurrent dictionary.
             lock (_lock)
             {
                 if (!_tables.ContainsKey(sharedName))
-                    _tables[sharedName] = new Dictionary<string, object>();
+                    _tables[sharedName] = new ConcurrentDictionary<string, object>();
 
                 return _tables[sharedName];
             }

@@ -39,6 +39,12 @@ namespace BrineVio.Core.Views.Effects
             // branch.
             if (value.Left > 0d || value.Top > 0d || value.Right > 0d || value.Bottom > 0d)
             {
+                // A padding set before is replaced, not kept beside the new one.
+                var oldEffect = button.Effects.FirstOrDefault(e => e is ButtonInnerPaddingEffect);
+                if (oldEffect != null)
+                {
+                    button.Effects.Remove(oldEffect);
+                }
                 button.Effects.Add(new ButtonInnerPaddingEffect { InnerPadding = value });
             }
             else

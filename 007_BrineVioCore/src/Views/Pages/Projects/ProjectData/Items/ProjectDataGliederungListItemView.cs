@@ -280,7 +280,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				return;
 			}
 
-			AddToGrid(BackgroundSelectionView, row: 0, column: 0, rowSpan: 4, columnSpan: 19);
+			AddToGrid(BackgroundSelectionView, row: 0, column: 0, rowSpan: 4, columnSpan: 20);
 
 			AddToGrid(HposLabel, row: 0, column: 1);
 			AddToGrid(CreateVerticalSeparator(), row: 0, column: 2, rowSpan: 4);
