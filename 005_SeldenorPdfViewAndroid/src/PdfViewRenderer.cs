@@ -57,10 +57,16 @@ namespace Seldenor.PdfView.Android
             base.OnElementChanged(e);
 
             // The native view is created only when there was no previous element, and that is also
-            // where the reload handler is subscribed.
+            // where the reload handler is subscribed. A replaced element hands the handler on to
+            // the new one.
             if (e.OldElement == null)
             {
                 SetNativeView();
+            }
+            else
+            {
+                e.OldElement.ReloadRequested -= Element_ReloadRequested;
+                if (e.NewElement != null) e.NewElement.ReloadRequested += Element_ReloadRequested;
             }
 
             // Update values.
