@@ -10,7 +10,7 @@ namespace Seldenor.CameraView.Core
             BindableProperty.Create(
                 nameof(TakePhotoCommand),
                 typeof(ICommand),
-                typeof(CameraView));
+                typeof(CameraPage));
 
         /// <summary>
         /// Bindable so the page's take-photo command can be set by binding. It reads null until a
