@@ -197,66 +197,71 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
             // Order matters: save first so queued deletions and edits are not lost when the list
             // is cleared, then sync, then reload.
             IsBusy = true;
-
-            await SaveChangesAsync();
-
-            if (preSync)
+            try
             {
-                await SyncAzureTablesAsync();
-            }
+                await SaveChangesAsync();
 
-            MeasurementDataList.Clear();
-
-            IEnumerable<MeasurementDataListItemViewModel> toBeAdded = null;
-
-            // Only the fetch runs on the background task. The query below is deferred, so ordering
-            // and view-model construction happen in the foreach after the await.
-            await Task.Run(async () =>
-            {
-                var data = await _projectsService.GetAllMeasurementDataAsync(_model.Id);
-
-                if (data != null)
+                if (preSync)
                 {
-                    toBeAdded = data
-                        .OrderBy(md => md.SavedDate)
-                        .Select(md =>
-                        {
-                            // Synced items get a view model without this view model as parent.
-                            // Unsynced items are given it.
-                            return md.Synced
-                                ? new MeasurementDataListItemViewModel(LocaleAdapter,
-                                                                       _deviceInfoAdapter,
-                                                                       md,
-                                                                       _keyboardAdapter,
-                                                                       _calculatorEngine)
-                                : new MeasurementDataListItemViewModel(LocaleAdapter,
-                                                                       _deviceInfoAdapter,
-                                                                       _keyboardAdapter,
-                                                                       _calculatorEngine,
-                                                                       md,
-                                                                       this);
-                        });
+                    await SyncAzureTablesAsync();
                 }
-            });
 
-            if (toBeAdded != null)
-            {
-                foreach (var vm in toBeAdded)
+                MeasurementDataList.Clear();
+
+                IEnumerable<MeasurementDataListItemViewModel> toBeAdded = null;
+
+                // Only the fetch runs on the background task. The query below is deferred, so
+                // ordering and view-model construction happen in the foreach after the await.
+                await Task.Run(async () =>
                 {
-                    MeasurementDataList.Add(vm);
+                    var data = await _projectsService.GetAllMeasurementDataAsync(_model.Id);
+
+                    if (data != null)
+                    {
+                        toBeAdded = data
+                            .OrderBy(md => md.SavedDate)
+                            .Select(md =>
+                            {
+                                // Synced items get a view model without this view model as parent.
+                                // Unsynced items are given it.
+                                return md.Synced
+                                    ? new MeasurementDataListItemViewModel(LocaleAdapter,
+                                                                           _deviceInfoAdapter,
+                                                                           md,
+                                                                           _keyboardAdapter,
+                                                                           _calculatorEngine)
+                                    : new MeasurementDataListItemViewModel(LocaleAdapter,
+                                                                           _deviceInfoAdapter,
+                                                                           _keyboardAdapter,
+                                                                           _calculatorEngine,
+                                                                           md,
+                                                                           this);
+                            });
+                    }
+                });
+
+                if (toBeAdded != null)
+                {
+                    foreach (var vm in toBeAdded)
+                    {
+                        MeasurementDataList.Add(vm);
+                    }
+                }
+
+                // The list was rebuilt, and CurrentSum is not raised automatically.
+                await RaisePropertyChanged(nameof(CurrentSum));
+
+                // Uploads what SaveChangesAsync wrote above.
+                if (postSync)
+                {
+                    await SyncAzureTablesAsync();
                 }
             }
-
-            // The list was rebuilt, and CurrentSum is not raised automatically.
-            await RaisePropertyChanged(nameof(CurrentSum));
-
-            // Uploads what SaveChangesAsync wrote above.
-            if (postSync)
+            finally
             {
-                await SyncAzureTablesAsync();
+                // Reset on every path, so a failed save, sync or fetch leaves the commands usable.
+                IsBusy = false;
             }
-
-            IsBusy = false;
         }
 
         /// <summary>

@@ -313,44 +313,49 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
             Log.LogDebug("RefreshAsync; preSync = {0}", preSync);
 
             IsBusy = true;
-            // Cleared before the optional pre-sync, so the list stays empty while syncing.
-            ImagesList.Clear();
-
-            if (preSync)
+            try
             {
-                await SaveChangesAsync();
-            }
+                // Cleared before the optional pre-sync, so the list stays empty while syncing.
+                ImagesList.Clear();
 
-            IList<MeasurementPictureListItemViewModel> newVms;
-            if (HasDataId)
-            {
-                newVms = await GetImages(_inData.DataNr, _inData.DataId);
-            }
-            else
-            {
-                newVms = await GetImages(_inData.DataNr);
-            }
-
-            // The placeholder is added even when loading returned null, so index 0 is always taken
-            // after a refresh.
-            ImagesList.Add(new MeasurementPictureListItemViewModel(LocaleAdapter));
-
-            if (newVms == null)
-            {
-                Log.LogWarning("newVms is null!");
-            }
-            else
-            {
-                Log.LogDebug("Loaded {0} image(s)", newVms.Count);
-
-                foreach (var vm in newVms)
+                if (preSync)
                 {
-                    ImagesList.Add(vm);
+                    await SaveChangesAsync();
+                }
+
+                IList<MeasurementPictureListItemViewModel> newVms;
+                if (HasDataId)
+                {
+                    newVms = await GetImages(_inData.DataNr, _inData.DataId);
+                }
+                else
+                {
+                    newVms = await GetImages(_inData.DataNr);
+                }
+
+                // The placeholder is added even when loading returned null, so index 0 is always
+                // taken after a refresh.
+                ImagesList.Add(new MeasurementPictureListItemViewModel(LocaleAdapter));
+
+                if (newVms == null)
+                {
+                    Log.LogWarning("newVms is null!");
+                }
+                else
+                {
+                    Log.LogDebug("Loaded {0} image(s)", newVms.Count);
+
+                    foreach (var vm in newVms)
+                    {
+                        ImagesList.Add(vm);
+                    }
                 }
             }
-
-            // While busy, delete and edit requests are ignored.
-            IsBusy = false;
+            finally
+            {
+                // While busy, delete and edit requests are ignored, so this is reset on every path.
+                IsBusy = false;
+            }
         }
 
         #endregion
