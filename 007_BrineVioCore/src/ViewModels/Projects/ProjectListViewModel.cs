@@ -131,23 +131,30 @@ namespace BrineVio.Core.ViewModels.Projects
         {
             var stopwatch = Stopwatch.StartNew();
             IsBusy = true;
+            try
+            {
+                if (requestSync) await SyncAzureAsync();
 
-            if (requestSync) await SyncAzureAsync();
+                var projects = await _projectsService.GetAllProjectsAsync();
 
-            var projects = await _projectsService.GetAllProjectsAsync();
+                // The list is sorted by order number. A null result leaves the full list null, and
+                // DoFilter then sets ProjectsList to null.
+                _fullProjectsList = projects?.OrderBy(p => p.AuftrNr).Select(p => new ProjectListItemViewModel(LocaleAdapter, p))
+                                             .ToList();
 
-            // The list is sorted by order number. A null result leaves the full list null, and
-            // DoFilter then sets ProjectsList to null.
-            _fullProjectsList = projects?.OrderBy(p => p.AuftrNr).Select(p => new ProjectListItemViewModel(LocaleAdapter, p))
-                                         .ToList();
+                DoFilter();
 
-            DoFilter();
-
-            stopwatch.Stop();
-            // For example, a refresh that takes 300 ms waits another 700 ms.
-            if (stopwatch.ElapsedMilliseconds < MinimalRefreshingTime)
-                await Task.Delay(MinimalRefreshingTime - (int) stopwatch.ElapsedMilliseconds);
-            IsBusy = false;
+                stopwatch.Stop();
+                // For example, a refresh that takes 300 ms waits another 700 ms.
+                if (stopwatch.ElapsedMilliseconds < MinimalRefreshingTime)
+                    await Task.Delay(MinimalRefreshingTime - (int) stopwatch.ElapsedMilliseconds);
+            }
+            finally
+            {
+                // Reset on every path, so a failed sync or load does not block selecting and
+                // deleting projects.
+                IsBusy = false;
+            }
         }
 
         private void DoFilter()

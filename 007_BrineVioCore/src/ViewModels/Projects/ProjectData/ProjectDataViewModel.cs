@@ -202,28 +202,34 @@ namespace BrineVio.Core.ViewModels.Projects.ProjectData
         private async Task RefreshAsync(bool requestSync)
         {
             IsBusy = true;
-
-            if (requestSync)
+            try
             {
-                await SyncAzureTablesAsync();
+                if (requestSync)
+                {
+                    await SyncAzureTablesAsync();
+                }
+
+                // The filter is built from the loaded items, so it is dropped here and rebuilt on
+                // demand by InitGliederungFilterAsync. A refresh therefore clears any section
+                // filter the user chose.
+                _dataFilter = null;
+
+                var sw = Stopwatch.StartNew();
+                _fullProjectsDataList = await _viewModelService.LoadProjectDataAsync(_model.PrjKey, this, this.IsTablet());
+                sw.Stop();
+                Log.LogDebug("{0} items were created in {1} ms", _fullProjectsDataList?.Count, sw.ElapsedMilliseconds);
+
+                _viewStatsAdapter.LogViewLoaded($"{nameof(IProjectDataViewModelService)}.LoadProjectDataAsync",
+                                                sw.ElapsedMilliseconds);
+
+                await PerformAllFiltersAsync();
             }
-
-            // The filter is built from the loaded items, so it is dropped here and rebuilt on
-            // demand by InitGliederungFilterAsync. A refresh therefore clears any section filter
-            // the user chose.
-            _dataFilter = null;
-
-            var sw = Stopwatch.StartNew();
-            _fullProjectsDataList = await _viewModelService.LoadProjectDataAsync(_model.PrjKey, this, this.IsTablet());
-            sw.Stop();
-            Log.LogDebug("{0} items were created in {1} ms", _fullProjectsDataList?.Count, sw.ElapsedMilliseconds);
-
-            _viewStatsAdapter.LogViewLoaded($"{nameof(IProjectDataViewModelService)}.LoadProjectDataAsync",
-                                            sw.ElapsedMilliseconds);
-
-            await PerformAllFiltersAsync();
-
-            IsBusy = false;
+            finally
+            {
+                // Reset on every path, so a failed sync or load does not block later taps,
+                // filters and selectors.
+                IsBusy = false;
+            }
         }
 
         /// <summary>
