@@ -330,20 +330,25 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
             if (DataChanged)
             {
                 Dialogs.ShowLoading(Resources["MeasurementDataPageDialogSaving"]);
-
-                // Pictures are synced before the measurement data, one after the other, while the
-                // loading dialog is shown.
-                if (MeasurementPicturesViewModel.PicturesChanged)
+                try
                 {
-                    await MeasurementPicturesViewModel.SaveChangesAsync();
-                }
+                    // Pictures are synced before the measurement data, one after the other, while
+                    // the loading dialog is shown.
+                    if (MeasurementPicturesViewModel.PicturesChanged)
+                    {
+                        await MeasurementPicturesViewModel.SaveChangesAsync();
+                    }
 
-                if (MeasurementDataViewModel.AzureModelChanged)
+                    if (MeasurementDataViewModel.AzureModelChanged)
+                    {
+                        await MeasurementDataViewModel.SaveChangesAsync(true);
+                    }
+                }
+                finally
                 {
-                    await MeasurementDataViewModel.SaveChangesAsync(true);
+                    // Hidden on every path, so a failed save leaves the page usable.
+                    Dialogs.HideLoading();
                 }
-
-                Dialogs.HideLoading();
             }
 
             // DataChanged is read again after saving, and the caller receives that value.
