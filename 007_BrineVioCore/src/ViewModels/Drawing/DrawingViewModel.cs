@@ -105,6 +105,7 @@ namespace BrineVio.Core.ViewModels.Drawing
                 // Busy is reset only on failure, because on success the page closes and the page
                 // stays open on error for another attempt.
                 IsBusy = false;
+                Dialogs.HideLoading();
                 Dialogs.Alert(Resources[Strings.DrawingPageDialogError], string.Format(Resources[Strings.DrawingPageDialogErrorSaving], e.Message), 
                     Resources[Strings.DrawingPageDialogOk]);
             }
