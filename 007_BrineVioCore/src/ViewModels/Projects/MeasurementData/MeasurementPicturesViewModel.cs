@@ -426,12 +426,13 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
                 return false;
             }
 
-            // The insert below uses index 1, keeping the placeholder first. It needs at least one
-            // entry in the list, which a prior refresh provides.
+            // The insert below uses index 1, keeping the placeholder first. Without the placeholder
+            // a refresh has cleared the list or has not run yet, and it lists the saved file.
             Log.LogDebug("Picked image was saved at {0}", model.FilePath);
 
             // Add new VM to list
-            ImagesList.Insert(1, new MeasurementPictureListItemViewModel(LocaleAdapter, model));
+            if (ImagesList.Count > 0)
+                ImagesList.Insert(1, new MeasurementPictureListItemViewModel(LocaleAdapter, model));
             PicturesChanged = true;
             return true;
         }
