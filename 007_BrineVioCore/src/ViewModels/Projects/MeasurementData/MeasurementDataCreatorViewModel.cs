@@ -92,7 +92,7 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
                 _newFormula = formula;
                 _newQuantityStr = result.ToHumanizedString();
 
-                RaisePropertiesChanged(() => this.NewFormula, () => this.NewQuantityStr);
+                RaisePropertiesChanged(() => this.NewFormula, () => this.NewFormulaDisplayed, () => this.NewQuantityStr);
 
                 return true;
             }
