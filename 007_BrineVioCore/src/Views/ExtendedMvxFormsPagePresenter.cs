@@ -12,6 +12,7 @@ using MvvmCross.Presenters.Attributes;
 using MvvmCross.ViewModels;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace BrineVio.Core.Views
@@ -97,12 +98,12 @@ namespace BrineVio.Core.Views
             {
                 throw new ArgumentNullException(nameof(viewModel));
             }
-            // The view model is only null-checked. Whatever sits on top of the modal stack is
-            // closed, not necessarily this view model's page.
+            // The view model is only null-checked. The topmost popup is closed, not necessarily
+            // this view model's page.
             var page = FormsApplication.MainPage.Navigation.ModalStack.LastOrDefault();
-            // If the top modal is a NavigationPage holding more than one page, go back one page
-            // inside it instead of closing a popup.
-            if(page is NavigationPage np && np.Navigation.NavigationStack.Count > 1)
+            // Only when no popup is open and the top modal is a NavigationPage holding more than
+            // one page, go back one page inside it instead.
+            if(PopupNavigation.Instance.PopupStack.Count == 0 && page is NavigationPage np && np.Navigation.NavigationStack.Count > 1)
             {
                 await np.Navigation.PopAsync();
             }
