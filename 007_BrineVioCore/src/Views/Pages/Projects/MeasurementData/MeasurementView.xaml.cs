@@ -28,13 +28,17 @@ namespace BrineVio.Core.Views.Pages.Projects.MeasurementData
 
         /// <summary>
         /// Expects BindingContext to be a MeasurementViewModel, because the ViewModel cast and
-        /// InitContent read it directly.
+        /// InitContent read it directly. The content is built once; a later change hands the new
+        /// view models to the shown child.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
 
-            InitContent();
+            if (_absoluteLayoutContainer == null)
+                InitContent();
+            else
+                UpdateViewModel();
         }
 
         protected override void OnSizeAllocated(double width, double height)
