@@ -116,6 +116,9 @@ namespace BrineVio.Core.ViewModels.Projects
                 // list, does not bring the project back.
                 ProjectsList.Remove(project);
                 _fullProjectsList?.Remove(project);
+                // The rows below move up, so the shading is renumbered by visible position.
+                var index = 0;
+                foreach (var vm in ProjectsList) vm.RowIndex = index++;
                 // Only tables are synced after a delete; pictures are skipped.
                 await SyncAzureAsync(true);
                 Dialogs.HideLoading();
