@@ -378,7 +378,12 @@ namespace BrineVio.Core.ViewModels.Projects.ProjectData
 
         public async Task PerformTextSearchAsync(bool allowSelection)
         {
-            _searchResultsIndexes = await _viewModelSearchService.PerformTextSearchAsync(ProjectDataList, TextSearch);
+            var list = ProjectDataList;
+            var textSearch = TextSearch;
+            var searchResultsIndexes = await _viewModelSearchService.PerformTextSearchAsync(list, textSearch);
+            // A search started later, for newer text or a replaced list, sets the results instead.
+            if (list != ProjectDataList || textSearch != TextSearch) return;
+            _searchResultsIndexes = searchResultsIndexes;
 
             if (_searchResultsIndexes == null || _searchResultsIndexes.Count == 0)
             {
