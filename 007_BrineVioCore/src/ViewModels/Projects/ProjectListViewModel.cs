@@ -116,6 +116,9 @@ namespace BrineVio.Core.ViewModels.Projects
                 // list, does not bring the project back.
                 ProjectsList.Remove(project);
                 _fullProjectsList?.Remove(project);
+                // The rows below move up, so the shading is renumbered by visible position.
+                var index = 0;
+                foreach (var vm in ProjectsList) vm.RowIndex = index++;
                 // Only tables are synced after a delete; pictures are skipped.
                 await SyncAzureAsync(true);
                 Dialogs.HideLoading();
@@ -131,23 +134,30 @@ namespace BrineVio.Core.ViewModels.Projects
         {
             var stopwatch = Stopwatch.StartNew();
             IsBusy = true;
+            try
+            {
+                if (requestSync) await SyncAzureAsync();
 
-            if (requestSync) await SyncAzureAsync();
+                var projects = await _projectsService.GetAllProjectsAsync();
 
-            var projects = await _projectsService.GetAllProjectsAsync();
+                // The list is sorted by order number. A null result leaves the full list null, and
+                // DoFilter then sets ProjectsList to null.
+                _fullProjectsList = projects?.OrderBy(p => p.AuftrNr).Select(p => new ProjectListItemViewModel(LocaleAdapter, p))
+                                             .ToList();
 
-            // The list is sorted by order number. A null result leaves the full list null, and
-            // DoFilter then sets ProjectsList to null.
-            _fullProjectsList = projects?.OrderBy(p => p.AuftrNr).Select(p => new ProjectListItemViewModel(LocaleAdapter, p))
-                                         .ToList();
+                DoFilter();
 
-            DoFilter();
-
-            stopwatch.Stop();
-            // For example, a refresh that takes 300 ms waits another 700 ms.
-            if (stopwatch.ElapsedMilliseconds < MinimalRefreshingTime)
-                await Task.Delay(MinimalRefreshingTime - (int) stopwatch.ElapsedMilliseconds);
-            IsBusy = false;
+                stopwatch.Stop();
+                // For example, a refresh that takes 300 ms waits another 700 ms.
+                if (stopwatch.ElapsedMilliseconds < MinimalRefreshingTime)
+                    await Task.Delay(MinimalRefreshingTime - (int) stopwatch.ElapsedMilliseconds);
+            }
+            finally
+            {
+                // Reset on every path, so a failed sync or load does not block selecting and
+                // deleting projects.
+                IsBusy = false;
+            }
         }
 
         private void DoFilter()

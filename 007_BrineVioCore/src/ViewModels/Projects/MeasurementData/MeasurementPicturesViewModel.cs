@@ -313,44 +313,49 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
             Log.LogDebug("RefreshAsync; preSync = {0}", preSync);
 
             IsBusy = true;
-            // Cleared before the optional pre-sync, so the list stays empty while syncing.
-            ImagesList.Clear();
-
-            if (preSync)
+            try
             {
-                await SaveChangesAsync();
-            }
+                // Cleared before the optional pre-sync, so the list stays empty while syncing.
+                ImagesList.Clear();
 
-            IList<MeasurementPictureListItemViewModel> newVms;
-            if (HasDataId)
-            {
-                newVms = await GetImages(_inData.DataNr, _inData.DataId);
-            }
-            else
-            {
-                newVms = await GetImages(_inData.DataNr);
-            }
-
-            // The placeholder is added even when loading returned null, so index 0 is always taken
-            // after a refresh.
-            ImagesList.Add(new MeasurementPictureListItemViewModel(LocaleAdapter));
-
-            if (newVms == null)
-            {
-                Log.LogWarning("newVms is null!");
-            }
-            else
-            {
-                Log.LogDebug("Loaded {0} image(s)", newVms.Count);
-
-                foreach (var vm in newVms)
+                if (preSync)
                 {
-                    ImagesList.Add(vm);
+                    await SaveChangesAsync();
+                }
+
+                IList<MeasurementPictureListItemViewModel> newVms;
+                if (HasDataId)
+                {
+                    newVms = await GetImages(_inData.DataNr, _inData.DataId);
+                }
+                else
+                {
+                    newVms = await GetImages(_inData.DataNr);
+                }
+
+                // The placeholder is added even when loading returned null, so index 0 is always
+                // taken after a refresh.
+                ImagesList.Add(new MeasurementPictureListItemViewModel(LocaleAdapter));
+
+                if (newVms == null)
+                {
+                    Log.LogWarning("newVms is null!");
+                }
+                else
+                {
+                    Log.LogDebug("Loaded {0} image(s)", newVms.Count);
+
+                    foreach (var vm in newVms)
+                    {
+                        ImagesList.Add(vm);
+                    }
                 }
             }
-
-            // While busy, delete and edit requests are ignored.
-            IsBusy = false;
+            finally
+            {
+                // While busy, delete and edit requests are ignored, so this is reset on every path.
+                IsBusy = false;
+            }
         }
 
         #endregion
@@ -421,12 +426,13 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
                 return false;
             }
 
-            // The insert below uses index 1, keeping the placeholder first. It needs at least one
-            // entry in the list, which a prior refresh provides.
+            // The insert below uses index 1, keeping the placeholder first. Without the placeholder
+            // a refresh has cleared the list or has not run yet, and it lists the saved file.
             Log.LogDebug("Picked image was saved at {0}", model.FilePath);
 
             // Add new VM to list
-            ImagesList.Insert(1, new MeasurementPictureListItemViewModel(LocaleAdapter, model));
+            if (ImagesList.Count > 0)
+                ImagesList.Insert(1, new MeasurementPictureListItemViewModel(LocaleAdapter, model));
             PicturesChanged = true;
             return true;
         }

@@ -202,28 +202,34 @@ namespace BrineVio.Core.ViewModels.Projects.ProjectData
         private async Task RefreshAsync(bool requestSync)
         {
             IsBusy = true;
-
-            if (requestSync)
+            try
             {
-                await SyncAzureTablesAsync();
+                if (requestSync)
+                {
+                    await SyncAzureTablesAsync();
+                }
+
+                // The filter is built from the loaded items, so it is dropped here and rebuilt on
+                // demand by InitGliederungFilterAsync. A refresh therefore clears any section
+                // filter the user chose.
+                _dataFilter = null;
+
+                var sw = Stopwatch.StartNew();
+                _fullProjectsDataList = await _viewModelService.LoadProjectDataAsync(_model.PrjKey, this, this.IsTablet());
+                sw.Stop();
+                Log.LogDebug("{0} items were created in {1} ms", _fullProjectsDataList?.Count, sw.ElapsedMilliseconds);
+
+                _viewStatsAdapter.LogViewLoaded($"{nameof(IProjectDataViewModelService)}.LoadProjectDataAsync",
+                                                sw.ElapsedMilliseconds);
+
+                await PerformAllFiltersAsync();
             }
-
-            // The filter is built from the loaded items, so it is dropped here and rebuilt on
-            // demand by InitGliederungFilterAsync. A refresh therefore clears any section filter
-            // the user chose.
-            _dataFilter = null;
-
-            var sw = Stopwatch.StartNew();
-            _fullProjectsDataList = await _viewModelService.LoadProjectDataAsync(_model.PrjKey, this, this.IsTablet());
-            sw.Stop();
-            Log.LogDebug("{0} items were created in {1} ms", _fullProjectsDataList?.Count, sw.ElapsedMilliseconds);
-
-            _viewStatsAdapter.LogViewLoaded($"{nameof(IProjectDataViewModelService)}.LoadProjectDataAsync",
-                                            sw.ElapsedMilliseconds);
-
-            await PerformAllFiltersAsync();
-
-            IsBusy = false;
+            finally
+            {
+                // Reset on every path, so a failed sync or load does not block later taps,
+                // filters and selectors.
+                IsBusy = false;
+            }
         }
 
         /// <summary>
@@ -372,7 +378,12 @@ namespace BrineVio.Core.ViewModels.Projects.ProjectData
 
         public async Task PerformTextSearchAsync(bool allowSelection)
         {
-            _searchResultsIndexes = await _viewModelSearchService.PerformTextSearchAsync(ProjectDataList, TextSearch);
+            var list = ProjectDataList;
+            var textSearch = TextSearch;
+            var searchResultsIndexes = await _viewModelSearchService.PerformTextSearchAsync(list, textSearch);
+            // A search started later, for newer text or a replaced list, sets the results instead.
+            if (list != ProjectDataList || textSearch != TextSearch) return;
+            _searchResultsIndexes = searchResultsIndexes;
 
             if (_searchResultsIndexes == null || _searchResultsIndexes.Count == 0)
             {
