@@ -71,6 +71,9 @@ namespace Android.Media
                 throw new ArgumentException("Unsupported sample encoding " + audioFormat + ": the stand-in microphone gives 16-bit PCM.");
             _sampleRate = sampleRateInHz;
             _channels = channelConfig == ChannelIn.Stereo ? 2 : 1;
+            // As on Android, a buffer below the minimum for this rate and channel count leaves the recorder uninitialized.
+            if (bufferSizeInBytes < GetMinBufferSize(sampleRateInHz, channelConfig, audioFormat))
+                return;
             var path = Environment.GetEnvironmentVariable("STANDIN_MIC");
             if (string.IsNullOrEmpty(path))
             {

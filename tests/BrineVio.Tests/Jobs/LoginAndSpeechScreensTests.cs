@@ -82,6 +82,7 @@ namespace BrineVio.Tests.Jobs
 
                 Assert.Contains("row: \"first\"", s[6]);
                 Assert.Contains("button: Stopp und übernehmen", s[7]);
+                Assert.DoesNotContain("the app stopped", s[9]);
                 return s[10];
             }
         }

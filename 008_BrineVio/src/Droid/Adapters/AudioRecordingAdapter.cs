@@ -50,9 +50,9 @@ namespace BrineVio.Droid.Adapters
             {
                 throw new InvalidOperationException("Active recording is running.");
             }
-            // The buffer size is queried for mono, but the recorder below opens in stereo; the WAV
-            // header assumes two channels.
-            _bufferSize = AudioRecord.GetMinBufferSize(_sampleRate, ChannelIn.Mono, Encoding.Pcm16bit);
+            // The buffer size is queried for the stereo recorder below; the WAV header assumes two
+            // channels.
+            _bufferSize = AudioRecord.GetMinBufferSize(_sampleRate, ChannelIn.Stereo, Encoding.Pcm16bit);
             _recorder = new AudioRecord(
               AudioSource.Mic,
               _sampleRate,
