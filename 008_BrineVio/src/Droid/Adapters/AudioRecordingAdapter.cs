@@ -20,6 +20,7 @@ namespace BrineVio.Droid.Adapters
         private AudioRecord _recorder;
         private bool _isRecording;
         private System.Threading.CancellationTokenSource _cancellationTokenSource;
+        private Task _writerTask;
         private int _bufferSize;
         private int _sampleRate;
 
@@ -64,7 +65,7 @@ namespace BrineVio.Droid.Adapters
             _cancellationTokenSource = new System.Threading.CancellationTokenSource();
             // Raw PCM is written on a background task until the recording flag is cleared; the
             // token only keeps the task from starting after a cancellation.
-            Task.Run(() =>
+            _writerTask = Task.Run(() =>
             {
                 WriteAudioDataToFile();
             }, _cancellationTokenSource.Token);
@@ -120,10 +121,11 @@ namespace BrineVio.Droid.Adapters
             {
                 throw new InvalidOperationException("Start recording first.");
             }
-            // Order matters: the recorder is stopped and released before the copy, and the stream
-            // is closed by the background loop on its own timing.
+            // Order matters: the recorder is stopped, the background loop writes its last buffer
+            // and closes the stream, and only then is the recorder released and the file copied.
             _recorder.Stop();
             _isRecording = false;
+            _writerTask.Wait();
             _cancellationTokenSource.Cancel();
             _recorder.Release();
             _recorder = null;
