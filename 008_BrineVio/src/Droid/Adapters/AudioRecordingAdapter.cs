@@ -33,6 +33,12 @@ namespace BrineVio.Droid.Adapters
 
         public Task<bool> StartRecordingAsync(string targetFilePath)
         {
+            // A second start while a recorder exists throws before the running recording's path
+            // and sample rate are overwritten.
+            if (_recorder != null)
+            {
+                throw new InvalidOperationException("Active recording is running.");
+            }
             _targetFilePath = targetFilePath ?? throw new ArgumentNullException(nameof(targetFilePath));
 
             var context = Xamarin.Essentials.Platform.CurrentActivity;
@@ -45,12 +51,6 @@ namespace BrineVio.Droid.Adapters
                 _sampleRate = 44100;
             }
 
-            // A second start while a recorder exists throws, but only after the sample rate above
-            // has been overwritten.
-            if (_recorder != null)
-            {
-                throw new InvalidOperationException("Active recording is running.");
-            }
             // The buffer size is queried for the stereo recorder below; the WAV header assumes two
             // channels.
             _bufferSize = AudioRecord.GetMinBufferSize(_sampleRate, ChannelIn.Stereo, Encoding.Pcm16bit);
@@ -95,8 +95,11 @@ namespace BrineVio.Droid.Adapters
                 {
                     try
                     {
-                        _recorder.Read(data, 0, _bufferSize);
-                        outputStream.Write(data);
+                        int bytesRead = _recorder.Read(data, 0, _bufferSize);
+                        if (bytesRead > 0)
+                        {
+                            outputStream.Write(data, 0, bytesRead);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -164,11 +167,11 @@ namespace BrineVio.Droid.Adapters
                 {
                     outputStream.Write(data, 0, bytesRead);
                 }
-                inputStream.Close();
-                outputStream.Close();
             }
             finally
             {
+                inputStream?.Close();
+                outputStream?.Close();
                 DeleteTempFile();
             }
         }
