@@ -113,6 +113,16 @@ namespace BrineVio.Droid.Renderers
                 base.OnElementPropertyChanged(sender, e);
                 UpdateGravity();
             }
+            else if (e.PropertyName == ExtendedLabel.TapCommandProperty.PropertyName)
+            {
+                base.OnElementPropertyChanged(sender, e);
+                UpdateTapListener();
+            }
+            else if (e.PropertyName == ExtendedLabel.DoubleTapCommandProperty.PropertyName)
+            {
+                base.OnElementPropertyChanged(sender, e);
+                UpdateDoubleTapListener();
+            }
             else
             {
                 base.OnElementPropertyChanged(sender, e);
