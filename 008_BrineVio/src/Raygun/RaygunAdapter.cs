@@ -52,10 +52,11 @@ namespace BrineVio.Raygun
 
         public void Log(Exception e, IList<string> tags)
         {
-            // Unlike the params overload, this adds "nonfatal" to the caller's list itself, so
-            // calling it twice with one list repeats the tag, and a read-only list throws.
-            tags.Add("nonfatal");
-            RaygunClient.Current.SendInBackground(e, tags);
+            // Like the params overload, this copies the list so the caller's tags are left
+            // unchanged.
+            var newTags = tags.ToList();
+            newTags.Add("nonfatal");
+            RaygunClient.Current.SendInBackground(e, newTags);
             _logger.LogError($"Log: {{0}}", e.Message);
         }
 
