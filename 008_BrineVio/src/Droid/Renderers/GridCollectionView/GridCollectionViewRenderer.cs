@@ -19,7 +19,7 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
     [Preserve(AllMembers = true)]
     public class GridCollectionViewRenderer : ViewRenderer<FormsGridCollectionView, RecyclerView>
     {
-        private readonly Orientation _orientation;
+        private Orientation _orientation;
         private FormsRecyclerViewAdapter _adapter;
         private GridLayoutManager _layoutManager;
         private RecyclerView _recyclerView;
@@ -87,7 +87,7 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
             // width. A positive Height takes precedence below.
             var size = Element.Measure(Context.FromPixels(width), double.PositiveInfinity,
                 Xamarin.Forms.MeasureFlags.IncludeMargins);
-            var height = (int) Context.ToPixels(Height > 0 ? Height : size.Request.Height);
+            var height = Height > 0 ? Height : (int) Context.ToPixels(size.Request.Height);
             SetMeasuredDimension(width, height);
         }
 
@@ -102,6 +102,8 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
 
         private void CreateRecyclerView()
         {
+            // The orientation the recycler view is made for, so only a rotation makes it anew.
+            _orientation = Resources.Configuration.Orientation;
             int resource;
             switch (Element.Orientation)
             {
@@ -124,12 +126,14 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
                 new GridCollectionSpacingItemDecoration(
                     (int) Context.ToPixels(itemSpacing), GridCollectionSpacingItemDecoration.DisplayMode.Grid));
 
-            // The layout manager is vertical whichever layout resource was inflated above.
-            _layoutManager = new GridLayoutManager(Context, DesiredSpanCount, LinearLayoutManager.Vertical, false);
+            // The layout manager scrolls in the element's orientation, as the layout resource above.
+            _layoutManager = new GridLayoutManager(Context, DesiredSpanCount,
+                Element.Orientation == Xamarin.Forms.StackOrientation.Horizontal ? LinearLayoutManager.Horizontal : LinearLayoutManager.Vertical, false);
             _recyclerView.SetLayoutManager(_layoutManager);
 
             var padding = Element.Padding;
-            _recyclerView.SetPadding((int) padding.Left, (int) padding.Top, (int) padding.Right, (int) padding.Bottom);
+            _recyclerView.SetPadding((int) Context.ToPixels(padding.Left), (int) Context.ToPixels(padding.Top),
+                (int) Context.ToPixels(padding.Right), (int) Context.ToPixels(padding.Bottom));
             // Items scroll into the padding area instead of being clipped at its edge.
             _recyclerView.SetClipToPadding(false);
 
