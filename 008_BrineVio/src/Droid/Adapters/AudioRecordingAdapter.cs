@@ -20,6 +20,7 @@ namespace BrineVio.Droid.Adapters
         private AudioRecord _recorder;
         private bool _isRecording;
         private System.Threading.CancellationTokenSource _cancellationTokenSource;
+        private Task _writerTask;
         private int _bufferSize;
         private int _sampleRate;
 
@@ -32,6 +33,12 @@ namespace BrineVio.Droid.Adapters
 
         public Task<bool> StartRecordingAsync(string targetFilePath)
         {
+            // A second start while a recorder exists throws before the running recording's path
+            // and sample rate are overwritten.
+            if (_recorder != null)
+            {
+                throw new InvalidOperationException("Active recording is running.");
+            }
             _targetFilePath = targetFilePath ?? throw new ArgumentNullException(nameof(targetFilePath));
 
             var context = Xamarin.Essentials.Platform.CurrentActivity;
@@ -44,15 +51,9 @@ namespace BrineVio.Droid.Adapters
                 _sampleRate = 44100;
             }
 
-            // A second start while a recorder exists throws, but only after the sample rate above
-            // has been overwritten.
-            if (_recorder != null)
-            {
-                throw new InvalidOperationException("Active recording is running.");
-            }
-            // The buffer size is queried for mono, but the recorder below opens in stereo; the WAV
-            // header assumes two channels.
-            _bufferSize = AudioRecord.GetMinBufferSize(_sampleRate, ChannelIn.Mono, Encoding.Pcm16bit);
+            // The buffer size is queried for the stereo recorder below; the WAV header assumes two
+            // channels.
+            _bufferSize = AudioRecord.GetMinBufferSize(_sampleRate, ChannelIn.Stereo, Encoding.Pcm16bit);
             _recorder = new AudioRecord(
               AudioSource.Mic,
               _sampleRate,
@@ -64,7 +65,7 @@ namespace BrineVio.Droid.Adapters
             _cancellationTokenSource = new System.Threading.CancellationTokenSource();
             // Raw PCM is written on a background task until the recording flag is cleared; the
             // token only keeps the task from starting after a cancellation.
-            Task.Run(() =>
+            _writerTask = Task.Run(() =>
             {
                 WriteAudioDataToFile();
             }, _cancellationTokenSource.Token);
@@ -94,8 +95,11 @@ namespace BrineVio.Droid.Adapters
                 {
                     try
                     {
-                        _recorder.Read(data, 0, _bufferSize);
-                        outputStream.Write(data);
+                        int bytesRead = _recorder.Read(data, 0, _bufferSize);
+                        if (bytesRead > 0)
+                        {
+                            outputStream.Write(data, 0, bytesRead);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -120,10 +124,11 @@ namespace BrineVio.Droid.Adapters
             {
                 throw new InvalidOperationException("Start recording first.");
             }
-            // Order matters: the recorder is stopped and released before the copy, and the stream
-            // is closed by the background loop on its own timing.
+            // Order matters: the recorder is stopped, the background loop writes its last buffer
+            // and closes the stream, and only then is the recorder released and the file copied.
             _recorder.Stop();
             _isRecording = false;
+            _writerTask.Wait();
             _cancellationTokenSource.Cancel();
             _recorder.Release();
             _recorder = null;
@@ -162,11 +167,11 @@ namespace BrineVio.Droid.Adapters
                 {
                     outputStream.Write(data, 0, bytesRead);
                 }
-                inputStream.Close();
-                outputStream.Close();
             }
             finally
             {
+                inputStream?.Close();
+                outputStream?.Close();
                 DeleteTempFile();
             }
         }
