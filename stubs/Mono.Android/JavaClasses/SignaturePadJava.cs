@@ -1,5 +1,5 @@
 // Stand-in for the Java class com.github.gcacace.signaturepad.views.SignaturePad (the Java library is not available
-// here): the "Java side" that 001's JNI binding calls through JavaWorld. It records the strokes it is given by touch,
+// here): the "Java side" that SignaturePad.Views' JNI binding calls through JavaWorld. It records the strokes it is given by touch,
 // draws them into a Bitmap with a width that follows the pen's speed, and tells its OnSignedListener.
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BrineVio.Tests.App
 {
-    /// <summary>The 007 views load with the app's resources, and each page of Setup's lookup binds to its view model.</summary>
+    /// <summary>The BrineVio.Core views load with the app's resources, and each page of Setup's lookup binds to its view model.</summary>
     public class ViewsTests
     {
         [Fact]

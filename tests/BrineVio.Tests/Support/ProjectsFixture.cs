@@ -26,7 +26,7 @@ namespace BrineVio.Tests.Support
 {
     /// <summary>
     /// The core app's services as AusmassCoreApp registers them, on a fresh container with the non-screen platform
-    /// registrations of 008's Setup, and its own documents (local store, photos) and app data folders.
+    /// registrations of BrineVio.Droid's Setup, and its own documents (local store, photos) and app data folders.
     /// </summary>
     public sealed class ProjectsFixture : IDisposable
     {
