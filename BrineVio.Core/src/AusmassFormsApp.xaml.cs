@@ -22,7 +22,7 @@ namespace BrineVio.Core
         {
             Logger = MvvmCross.Mvx.IoCProvider.Resolve<ILoggerFactory>().CreateLogger<AusmassFormsApp>();
             // Logger must already be assigned, because this listener reads it.
-            Log.Listeners.Add(new DelegateLogListener((s, _) => Logger.LogError("Binding error: " + _)));
+            Log.Listeners.Add(new DelegateLogListener((category, message) => Logger.LogError("Binding error: " + message)));
             InitializeComponent();
             // Must run after InitializeComponent, which loads the XAML dictionary with its 0
             // placeholder that would otherwise overwrite this value.
