@@ -18,9 +18,7 @@ namespace BrineVio.Core.Services.API
 
     protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
-      var req = request.Content;
       var response = await base.SendAsync(request, cancellationToken);
-      var resp = response.Content;
       return response;
     }
   }

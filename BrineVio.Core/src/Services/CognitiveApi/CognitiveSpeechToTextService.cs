@@ -104,7 +104,7 @@ namespace BrineVio.Core.Services.CognitiveApi
             requestUri += "language=" + langCode;
             requestUri += "&format=simple";
 
-            _loggger.LogDebug("Request URI is {0}", requestUri.ToString());
+            _loggger.LogDebug("Request URI is {0}", requestUri);
             return requestUri;
         }
     }
