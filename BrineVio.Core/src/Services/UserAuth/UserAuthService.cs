@@ -165,11 +165,11 @@ namespace BrineVio.Core.Services.UserAuth
         /// </summary>
         private async Task<LoginResponseModel.DomainModel> PickDomainAsync(
             Func<IEnumerable<string>, Task<string>> pickerFunc,
-            IList<LoginResponseModel.DomainModel> arg)
+            IList<LoginResponseModel.DomainModel> domains)
         {
-            var pickedDomain = await pickerFunc.Invoke(arg.Select(item => item.Name));
+            var pickedDomain = await pickerFunc.Invoke(domains.Select(item => item.Name));
 
-            return arg.FirstOrDefault(item => item.Name == pickedDomain);
+            return domains.FirstOrDefault(item => item.Name == pickedDomain);
         }
 
         #endregion
