@@ -74,7 +74,7 @@ namespace BrineVio.Core.ViewModels.Formula
 
         public override void Prepare(RefWrapper<string> parameter)
         {
-            _calculatorEngine.SetCalculationText((string)parameter);
+            _calculatorEngine.SetCalculationText(parameter);
         }
 
         private void OnKeyPressed(string key)
