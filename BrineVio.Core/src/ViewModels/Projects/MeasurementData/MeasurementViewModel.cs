@@ -311,8 +311,7 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
 
         private Task DoInitialRefreshAsync()
         {
-            var settingsAdapter = this._settingsAdapter;
-            var doPreSync = settingsAdapter.SyncMeasurementsAutomatically;
+            var doPreSync = _settingsAdapter.SyncMeasurementsAutomatically;
 
             if (!HasInDataModel)
             {
