@@ -253,10 +253,10 @@ namespace BrineVio.Core.ViewModels.Projects.MeasurementData
 
             // string.Join keeps null parts as empty strings. For example, "1", null, "X" gives "1
             // X", and all three null gives "  ", which is then skipped.
-            var arr = string.Join(" ", _inData.DataModel.HPos, _inData.DataModel.UPos, _inData.DataModel.Text);
-            if (!string.IsNullOrWhiteSpace(arr))
+            var positionText = string.Join(" ", _inData.DataModel.HPos, _inData.DataModel.UPos, _inData.DataModel.Text);
+            if (!string.IsNullOrWhiteSpace(positionText))
             {
-                sb.Append(arr);
+                sb.Append(positionText);
             }
 
             if (_inData.DataModel.EinH != null)
