@@ -185,10 +185,10 @@ namespace BrineVio.Core.ViewModels.Settings
         private async Task TryLogOutAsync()
         {
             IAzureSyncFilterable filterData = _settingsAdapter.GetAzureSyncFilter();
-            var canLogOut = await SwitchTaskAsync(_azureSyncService.SyncPicturesAsync(filterData));
+            var canLogOut = await LogOutSyncTaskAsync(_azureSyncService.SyncPicturesAsync(filterData));
             if (canLogOut)
             {
-                canLogOut = await SwitchTaskAsync(_azureSyncService.SyncTablesAsync(filterData));
+                canLogOut = await LogOutSyncTaskAsync(_azureSyncService.SyncTablesAsync(filterData));
             }
             if (canLogOut)
             {
@@ -221,7 +221,7 @@ namespace BrineVio.Core.ViewModels.Settings
             return false;
         }
 
-        private async Task<bool> SwitchTaskAsync(Task<Models.Azure.AzureSyncResult> syncTask)
+        private async Task<bool> LogOutSyncTaskAsync(Task<Models.Azure.AzureSyncResult> syncTask)
         {
             Dialogs.ShowLoading(Resources["MainPageDialogLogginOut"]);
 
