@@ -263,21 +263,21 @@ namespace BrineVio.Core.ViewModels.Projects.ProjectData.Services
             // another type ends it and is left for the caller.
             for (; innerShift < projectsDataList.Count; innerShift++)
             {
-                if (projectsDataList[innerShift] is ProjectDataGliederungListItemViewModel summaryItem)
+                if (projectsDataList[innerShift] is ProjectDataGliederungListItemViewModel gliederungItem)
                 {
-                    bool satisfiesPreliminaryRemark = includePreliminary || !summaryItem.IsPreliminaryRemark;
+                    bool satisfiesPreliminaryRemark = includePreliminary || !gliederungItem.IsPreliminaryRemark;
                     if (satisfiesPreliminaryRemark)
                     {
                         if (hasGliederungFilter)
                         {
-                            if (summaryItem.SatisfiesGliederungFilter(gliederungs))
+                            if (gliederungItem.SatisfiesGliederungFilter(gliederungs))
                             {
-                                filteredSectionItems.Add(summaryItem);
+                                filteredSectionItems.Add(gliederungItem);
                             }
                         }
                         else
                         {
-                            filteredSectionItems.Add(summaryItem);
+                            filteredSectionItems.Add(gliederungItem);
                         }
                     }
                 }
