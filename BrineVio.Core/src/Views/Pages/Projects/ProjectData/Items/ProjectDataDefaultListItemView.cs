@@ -8,7 +8,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
     public sealed class ProjectDataDefaultListItemView : ProjectDataListItemViewBase
     {
 
-        protected override double CellHeight => 24;
+        protected override double CellHeight => HeightCellNormal;
 
         private Label TextLabel { get; set; }
 
@@ -40,19 +40,19 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
             ColumnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition {Width = HorizontalPadding},
-                new ColumnDefinition {Width = 60},
+                new ColumnDefinition {Width = ColumnWidth},
                 new ColumnDefinition {Width = 1},
-                new ColumnDefinition {Width = 60},
+                new ColumnDefinition {Width = ColumnWidth},
                 new ColumnDefinition {Width = 1},
                 new ColumnDefinition {Width = GridLength.Star},
                 new ColumnDefinition {Width = 1},
-                new ColumnDefinition {Width = 60},
+                new ColumnDefinition {Width = ColumnWidth},
                 new ColumnDefinition {Width = 1},
-                new ColumnDefinition {Width = 60},
+                new ColumnDefinition {Width = ColumnWidth},
                 new ColumnDefinition {Width = 1},
-                new ColumnDefinition {Width = 60},
+                new ColumnDefinition {Width = ColumnWidth},
                 new ColumnDefinition {Width = 1},
-                new ColumnDefinition {Width = 60},
+                new ColumnDefinition {Width = ColumnWidth},
                 new ColumnDefinition {Width = 1},
                 new ColumnDefinition {Width = (double)Application.Current.Resources["sizeButtonIconSmall"]},
                 new ColumnDefinition {Width = 1},

@@ -20,7 +20,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 	{
 		private readonly bool _isTablet;
 
-		protected override double CellHeight => 18;
+		protected override double CellHeight => HeightCellSmall;
 
 		private ProjectDataGliederungListItemViewModel GliederungViewModel => (ProjectDataGliederungListItemViewModel)BindingContext;
 
@@ -157,7 +157,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 		{
 			HorizontalOptions = LayoutOptions.FillAndExpand;
 
-			MinimumHeightRequest = 18;
+			MinimumHeightRequest = HeightCellSmall;
 
 			Padding = 0;
 			RowSpacing = 0;
@@ -172,22 +172,22 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				ColumnDefinitions = new ColumnDefinitionCollection
 				{
 					new ColumnDefinition { Width = HorizontalPadding },
-					new ColumnDefinition { Width = 60 },
+					new ColumnDefinition { Width = ColumnWidth },
 					new ColumnDefinition { Width = 1 },
-					new ColumnDefinition { Width = 60 },
+					new ColumnDefinition { Width = ColumnWidth },
 					new ColumnDefinition { Width = 1 },
-					new ColumnDefinition { Width = 50 },
-					new ColumnDefinition { Width = 50 },
-					new ColumnDefinition { Width = 50 },
+					new ColumnDefinition { Width = ColumnShortWidth },
+					new ColumnDefinition { Width = ColumnShortWidth },
+					new ColumnDefinition { Width = ColumnShortWidth },
 					new ColumnDefinition { Width = GridLength.Star },
 					new ColumnDefinition { Width = 1 },
-					new ColumnDefinition { Width = 60 },
+					new ColumnDefinition { Width = ColumnWidth },
 					new ColumnDefinition { Width = 1 },
-					new ColumnDefinition { Width = 60 },
+					new ColumnDefinition { Width = ColumnWidth },
 					new ColumnDefinition { Width = 1 },
-					new ColumnDefinition { Width = 60 },
+					new ColumnDefinition { Width = ColumnWidth },
 					new ColumnDefinition { Width = 1 },
-					new ColumnDefinition { Width = 60 },
+					new ColumnDefinition { Width = ColumnWidth },
 					new ColumnDefinition { Width = 1 },
 					new ColumnDefinition { Width = (double)Application.Current.Resources["sizeButtonIconSmall"] },
 					new ColumnDefinition { Width = 1 },
@@ -196,7 +196,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				};
 				RowDefinitions = new RowDefinitionCollection
 				{
-					new RowDefinition { Height = 18 },
+					new RowDefinition { Height = HeightCellSmall },
 					new RowDefinition { Height = GridLength.Auto }
 				};
 				return;
@@ -207,20 +207,20 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 			ColumnDefinitions = new ColumnDefinitionCollection
 			{
 				new ColumnDefinition { Width = HorizontalPadding },
-				new ColumnDefinition { Width = 60 },
+				new ColumnDefinition { Width = ColumnWidth },
 				new ColumnDefinition { Width = 1 },
-				new ColumnDefinition { Width = 60 },
+				new ColumnDefinition { Width = ColumnWidth },
 				new ColumnDefinition { Width = 1 },
 				new ColumnDefinition { Width = 12 },
 				new ColumnDefinition { Width = GridLength.Star },
 				new ColumnDefinition { Width = 1 },
-				new ColumnDefinition { Width = 60 },
+				new ColumnDefinition { Width = ColumnWidth },
 				new ColumnDefinition { Width = 1 },
-				new ColumnDefinition { Width = 60 },
+				new ColumnDefinition { Width = ColumnWidth },
 				new ColumnDefinition { Width = 1 },
-				new ColumnDefinition { Width = 60 },
+				new ColumnDefinition { Width = ColumnWidth },
 				new ColumnDefinition { Width = 1 },
-				new ColumnDefinition { Width = 60 },
+				new ColumnDefinition { Width = ColumnWidth },
 				new ColumnDefinition { Width = 1 },
 				new ColumnDefinition { Width = (double)Application.Current.Resources["sizeButtonIconSmall"] },
 				new ColumnDefinition { Width = 1 },
@@ -230,7 +230,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 			// Row 0 holds every other field; rows 1 to 3 only carry the lower outline levels.
 			RowDefinitions = new RowDefinitionCollection
 			{
-				new RowDefinition { Height = 18 },
+				new RowDefinition { Height = HeightCellSmall },
 				new RowDefinition { Height = GridLength.Auto },
 				new RowDefinition { Height = GridLength.Auto },
 				new RowDefinition { Height = GridLength.Auto }	
