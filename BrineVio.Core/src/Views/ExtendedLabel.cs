@@ -64,7 +64,7 @@ namespace BrineVio.Core.Views
         {
             // Registered under the literal "TapCommandParameter"; keep it equal to this property's
             // name. Null until set.
-            get { return (object)GetValue(TapCommandParameterProperty); }
+            get { return GetValue(TapCommandParameterProperty); }
             set { SetValue(TapCommandParameterProperty, value); }
         }
 
@@ -85,7 +85,7 @@ namespace BrineVio.Core.Views
         {
             // Null until set, so a bound double-tap command receives null unless a parameter is
             // given.
-            get { return (object)GetValue(DoubleTapCommandParameterProperty); }
+            get { return GetValue(DoubleTapCommandParameterProperty); }
             set { SetValue(DoubleTapCommandParameterProperty, value); }
         }
 

@@ -12,10 +12,10 @@ namespace BrineVio.Core.Views.ValueConverters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is System.Drawing.Color color
             ? Color.FromRgba(
-                (int)color.R,
-                (int)color.G,
-                (int)color.B,
-                (int)color.A)
+                color.R,
+                color.G,
+                color.B,
+                color.A)
             : Color.Default;
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => null;

@@ -34,7 +34,7 @@ namespace BrineVio.Core.Views.Pages.Speech
                 FormattedString formattedString = new FormattedString();
                 formattedString.Spans.Add(new Span
                 {
-                    FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
+                    FontFamily = (OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
                     FontSize = 56,
                     ForegroundColor = (Color)Application.Current.Resources["colorError"],
                     Text = "\uf057",

@@ -303,7 +303,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Creator
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Text = "\uF13A",
-                FontFamily = (string)(OnPlatform<string>)GetStaticResource( "fontAwesome5" ),
+                FontFamily = (OnPlatform<string>)GetStaticResource( "fontAwesome5" ),
                 FontSize = 14
             };
             // "enabledToColor" is a page resource, so it must be added before the rows are built.

@@ -113,7 +113,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				Gliederung1Indicator = new Label
 				{
 					Text = FontAwesomeSolid.AngleRight,
-					FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
+					FontFamily = (OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
 					TextColor = (Color)Application.Current.Resources["colorMenuHeader"],
 
 					VerticalTextAlignment = TextAlignment.Center,
@@ -123,7 +123,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				Gliederung2Indicator = new Label
 				{
 					Text = FontAwesomeSolid.AngleRight,
-					FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
+					FontFamily = (OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
 					TextColor = (Color)Application.Current.Resources["colorMenuHeader"],
 
 					VerticalTextAlignment = TextAlignment.Center,
@@ -133,7 +133,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				Gliederung3Indicator = new Label
 				{
 					Text = FontAwesomeSolid.AngleRight,
-					FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
+					FontFamily = (OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
 					TextColor = (Color)Application.Current.Resources["colorMenuHeader"],
 
 					VerticalTextAlignment = TextAlignment.Center,
@@ -143,7 +143,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				Gliederung4Indicator = new Label
 				{
 					Text = FontAwesomeSolid.AngleRight,
-					FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
+					FontFamily = (OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
 					TextColor = (Color)Application.Current.Resources["colorMenuHeader"],
 
 					VerticalTextAlignment = TextAlignment.Center,
@@ -326,7 +326,7 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Items
 				VerticalTextAlignment = TextAlignment.Center,
 				HorizontalTextAlignment = TextAlignment.Center,
 				Text = FontAwesomeSolid.Plus,
-				FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
+				FontFamily = (OnPlatform<string>)Application.Current.Resources["fontAwesome5"],
 				FontSize = 12
 			};
 			SelectableEffect.SetColor(label, (Color)Application.Current.Resources["colorRipple"]);
