@@ -19,7 +19,7 @@ namespace BrineVio.Core.Views.Pages.Projects.MeasurementData
             InitializeComponent();
 
             // The white background and fast scrolling apply to Android only.
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 BackgroundColor = Color.White;
                 listView.On<Xamarin.Forms.PlatformConfiguration.Android>().SetIsFastScrollEnabled(true);

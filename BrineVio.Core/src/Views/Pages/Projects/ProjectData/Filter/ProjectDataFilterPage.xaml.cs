@@ -28,13 +28,12 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.Filter
             }
 
             // deselect
-            object obj = e.SelectedItem;
+            object item = e.SelectedItem;
             ((ListView)sender).SelectedItem = null;
 
             // proccess
-            if (obj != null)
+            if (item != null)
             {
-                object item = obj;
                 ViewModel.ItemSelectedCommand.Execute(item);
             }
         }
