@@ -23,8 +23,8 @@ namespace BrineVio.Core.Views.ValueConverters
             ? items.Any()
                 ? NotEmpty
                 : Empty
-            : value is IEnumerable unlimitedItems
-                ? unlimitedItems.Cast<object>().Any()
+            : value is IEnumerable untypedItems
+                ? untypedItems.Cast<object>().Any()
                     ? NotEmpty
                     : Empty
                 : Empty;

@@ -53,9 +53,9 @@ namespace BrineVio.Core.Views.Pages.Projects.ProjectData.KMSelector
 			var selectedItem = e.SelectedItem;
 			((ListView)sender).SelectedItem = null;
 
-			if (selectedItem is ProjectDataListItemViewModelBase selectedWell)
+			if (selectedItem is ProjectDataListItemViewModelBase selectedEntry)
 			{
-				ViewModel.ItemSelectedCommand.Execute(selectedWell);
+				ViewModel.ItemSelectedCommand.Execute(selectedEntry);
 			}
 		}
 
