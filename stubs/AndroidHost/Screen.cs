@@ -92,9 +92,9 @@ namespace AndroidHost
                     string[] items = alert.Content.Items ?? new string[0];
                     for (int i = 0; i < items.Length; i++)
                         Add("option: " + Clean(items[i]), new Line { Kind = "option", Dialog = dialog, Item = i });
-                    foreach (int which in new[] { -1, -3, -2 })
+                    foreach (DialogButtonType which in new[] { DialogButtonType.Positive, DialogButtonType.Neutral, DialogButtonType.Negative })
                     {
-                        Android.Widget.Button button = alert.GetButton(which);
+                        Android.Widget.Button button = alert.GetButton((int)which);
                         if (button != null)
                             Add("button: " + Clean(button.Text), new Line { Kind = "button", View = button, Dialog = dialog });
                     }
