@@ -212,9 +212,9 @@ namespace Seldenor.CameraView.Android
                 Instance = this;
 
                 _cameraView.Start();
-                // Forces the flash to a fixed mode on each start and refreshes the status label to
+                // Forces the flash to Auto on each start and refreshes the status label to
                 // match it.
-                ToggleFlashlightOption(3);
+                ToggleFlashlightOption((int)FlashMode.Auto);
             }
             catch (System.Exception ex)
             {
