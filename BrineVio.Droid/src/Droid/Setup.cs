@@ -134,9 +134,9 @@ namespace BrineVio.Droid
 
 			// Smallest width does not change with rotation, so a device gets the same measurement
 			// layout in both orientations; 600dp and up selects the tablet page.
-			var scr = ApplicationContext.Resources.Configuration.SmallestScreenWidthDp;
+			var smallestWidthDp = ApplicationContext.Resources.Configuration.SmallestScreenWidthDp;
 
-			if (scr >= 600)
+			if (smallestWidthDp >= 600)
 				result.Add(typeof(MeasurementViewModel), typeof(MeasurementDataTabletPage));
 			else
 				result.Add(typeof(MeasurementViewModel), typeof(MeasurementDataPhonePage));

@@ -1,7 +1,6 @@
 using System;
 using Android.App;
 using Android.Views;
-using AndroidX.LocalBroadcastManager.Content;
 using MvvmCross;
 using BrineVio.Core.Adapters;
 using BrineVio.Core.Models;
@@ -37,13 +36,12 @@ namespace BrineVio.Droid.Adapters
         {
             // The height the root view loses compared with the whole window, including the status
             // bar area.
-            var r = _rootLayout.RootView.Height - _rootLayout.Height;
+            var heightDifference = _rootLayout.RootView.Height - _rootLayout.Height;
             // The top offset of the content view; a gap no larger than this is treated as no
             // keyboard.
-            var r2 = Activity.Window.FindViewById(Android.Resource.Id.Content).Top;
-            var intent = LocalBroadcastManager.GetInstance(Activity);
+            var contentTop = Activity.Window.FindViewById(Android.Resource.Id.Content).Top;
 
-            if (r <= r2)
+            if (heightDifference <= contentTop)
             {
                 _keyboardHeight = 0;
                 // Note the inverted flag: true means the keyboard is hidden, false means it is
@@ -54,7 +52,7 @@ namespace BrineVio.Droid.Adapters
             {
                 // Example: a 1200 px gap with a 72 px top offset gives a keyboard height of 1128
                 // px, in pixels rather than points.
-                _keyboardHeight = r - r2;
+                _keyboardHeight = heightDifference - contentTop;
                 _appearing?.Invoke(this, false);
             }
         }

@@ -57,13 +57,13 @@ namespace BrineVio.Droid.Renderers
 
             // The value is read now and applied later on the UI queue, so the posted action does
             // not read the element after a change.
-            var _isRefreshing = Element.IsRefreshing;
+            var isRefreshing = Element.IsRefreshing;
             _refreshLayout.Post(new Action(() => {
                 // The field is checked again inside the post because disposal may null it before
                 // the action runs.
                 if (_refreshLayout != null)
                 {
-                    _refreshLayout.Refreshing = _isRefreshing;
+                    _refreshLayout.Refreshing = isRefreshing;
                 }
             }));
         }

@@ -61,14 +61,14 @@ namespace BrineVio.Droid.Renderers
                     textView.SetMaxLines(1);
                     textView.Ellipsize = Android.Text.TextUtils.TruncateAt.Middle;
 
-                    var layoutListener = textView.ViewTreeObserver;
+                    var viewTreeObserver = textView.ViewTreeObserver;
                     // A listener is added only while the tree observer is alive; otherwise the
                     // title waits for a property change to be rebuilt.
-                    if (layoutListener.IsAlive)
+                    if (viewTreeObserver.IsAlive)
                     {
                         _layoutListener = new XamarinGlobalLayoutListener();
                         _layoutListener.GlobalLayout += OnGlobalLayout;
-                        layoutListener.AddOnGlobalLayoutListener(_layoutListener);
+                        viewTreeObserver.AddOnGlobalLayoutListener(_layoutListener);
                     }
 
                     SetNativeControl(textView);

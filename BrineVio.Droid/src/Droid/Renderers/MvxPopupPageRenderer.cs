@@ -65,13 +65,13 @@ namespace BrineVio.Droid.Renderers
                     return;
 
                 // The context must be an Activity, or the cast throws and the catch below logs it.
-                var decorView = (Android.App.Activity)Context;
-                var contentView = decorView?.Window?.DecorView;
+                var activity = (Android.App.Activity)Context;
+                var decorView = activity?.Window?.DecorView;
 
                 var visibleRect = new Rect();
-                if (contentView != null)
+                if (decorView != null)
                 {
-                    contentView.GetWindowVisibleDisplayFrame(visibleRect);
+                    decorView.GetWindowVisibleDisplayFrame(visibleRect);
                 }
 
                 // The layout is requested only when the visible frame changes, such as when the
