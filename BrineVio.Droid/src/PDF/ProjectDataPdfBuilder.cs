@@ -41,12 +41,12 @@ namespace BrineVio.PDF
         {
             // Fraction of the table taken by the logo, e.g. 116.8 / 507.6 ≈ 0.23. The title column
             // gets the remaining ≈ 77 percent.
-            double separatorCellWidthPercent = PdfConstants.LogoImageSize.Width / _tableWidth;
+            double logoCellWidthFraction = PdfConstants.LogoImageSize.Width / _tableWidth;
             var tableContent = new PdfFlowTableContent(2);
             // Header widths are percentages summing to 100. A table narrower than the logo makes
             // the title column negative.
-            tableContent.Columns[0].Width = 100 * (1 - separatorCellWidthPercent);
-            tableContent.Columns[1].Width = 100 * separatorCellWidthPercent;
+            tableContent.Columns[0].Width = 100 * (1 - logoCellWidthFraction);
+            tableContent.Columns[1].Width = 100 * logoCellWidthFraction;
 
             // The image is built while the asset stream is still open, so the row is added inside
             // the using block.
@@ -78,7 +78,7 @@ namespace BrineVio.PDF
             double[] columnWidths;
             if (_useExtendedLayout)
             {
-                // Step 1: Define default widths and calculate text block width
+                // Define default widths and calculate text block width
                 double defaultWidth = 40;     // Default column width: 40 points
                 double dateWidth = 65;        // Width for date-like columns
                 double serialWidth = 80;      // Width for serial number column

@@ -77,12 +77,12 @@ namespace BrineVio.PDF
 
                     var tableDataContainer = pdfDataBuilder.BuildTableList(model.TableData);
                     // A 20-unit top gap separates each block from the one above.
-                    tableDataContainer.OuterMargins = new PdfFlowContentMargins(0, 0, 20, 0);
+                    tableDataContainer.OuterMargins = new PdfFlowContentMargins(0, 0, PdfConstants.PageVerticalSpacing, 0);
                     flowDocument.AddContent(tableDataContainer);
 
                     // The date is formatted day.month.year, e.g. 05.03.2024.
                     var customerSignatureContainer = pdfDataBuilder.BuildSignatureArea(_resources["PdfProjectDataCustomerSignature"], model.DateTime.ToString("dd.MM.yyyy"));
-                    customerSignatureContainer.OuterMargins = new PdfFlowContentMargins(0, 0, 20, 0);
+                    customerSignatureContainer.OuterMargins = new PdfFlowContentMargins(0, 0, PdfConstants.PageVerticalSpacing, 0);
                     flowDocument.AddContent(customerSignatureContainer);
 
                     flowDocument.Save(outFile);

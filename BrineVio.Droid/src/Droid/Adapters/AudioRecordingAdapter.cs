@@ -219,7 +219,7 @@ namespace BrineVio.Droid.Adapters
             header[31] = (byte)((byteRate >> 24) & 0xff);
             // Bytes per sample frame: 2 channels × 16 bits / 8 = 4, fixed regardless of the
             // channel count passed in.
-            header[32] = (byte)(2 * 16 / 8); // block align
+            header[32] = (byte)(2 * _recorderBpp / 8); // block align
             header[33] = 0;
             header[34] = Convert.ToByte(_recorderBpp);
             header[35] = 0;

@@ -30,11 +30,11 @@ namespace BrineVio.Droid.Adapters
 
         private Resources Resources => Activity.Resources;
 
-        private bool IsTablet => ((int)Resources.Configuration.ScreenLayout & (int)ScreenLayout.SizeMask) >= (int)ScreenLayout.SizeLarge;
+        private bool IsTablet => (Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask) >= ScreenLayout.SizeLarge;
 
         private bool IsSmartphone => !IsTablet;
 
-        private bool IsJellyBeanMr1 => (int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.JellyBeanMr1;
+        private bool IsJellyBeanMr1 => Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1;
 
         private void CalculateScreenSize()
         {

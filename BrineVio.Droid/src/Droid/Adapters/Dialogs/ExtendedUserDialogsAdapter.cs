@@ -22,7 +22,7 @@ namespace BrineVio.Droid.Adapters.Dialogs
             var tcs = new TaskCompletionSource<string>();
             // OnAction and OnExtendedAction must both be unset, because OnExtendedAction is taken
             // over here to complete the returned task.
-            if (((Acr.UserDialogs.ConfirmConfig)config).OnAction != null)
+            if (config.OnAction != null)
                 throw new ArgumentException("OnAction should not be set as async will not use it");
             if (config.OnExtendedAction != null)
                 throw new ArgumentException("OnExtendedAction should not be set as async will not use it");
