@@ -22,7 +22,7 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
         private readonly View _parent;
         private readonly double _initialWidth;
         private readonly double _initialHeight;
-        private IVisualElementRenderer _view;
+        private IVisualElementRenderer _renderer;
 
         public GridCollectionViewCellContainer(Context context, ViewCell fastCell, View parent, double width, double height)
             : base(context)
@@ -32,16 +32,16 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
             _initialWidth = width;
             _initialHeight = height;
 
-            // The renderer is created in a posted action, so _view is null and the container has
+            // The renderer is created in a posted action, so _renderer is null and the container has
             // no child until that action runs. Actions on the same looper run in the order they
             // were posted.
             using (var handler = new Handler(Looper.MainLooper))
             {
                 handler.Post(new System.Action(() =>
                 {
-                    _view = Platform.CreateRendererWithContext(fastCell.View, context);
-                    Xamarin.Forms.Platform.Android.Platform.SetRenderer(fastCell.View, _view);
-                    AddView(_view.View);
+                    _renderer = Platform.CreateRendererWithContext(fastCell.View, context);
+                    Xamarin.Forms.Platform.Android.Platform.SetRenderer(fastCell.View, _renderer);
+                    AddView(_renderer.View);
                 }));
             }
         }
@@ -67,8 +67,8 @@ namespace BrineVio.Droid.Renderers.GridCollectionView
                     // is laid out over the whole container.
                     var width = Context.FromPixels(r - l);
                     var height = Context.FromPixels(b - t);
-                    Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_view.Element, new Rectangle(0, 0, width, height));
-                    _view.UpdateLayout();
+                    Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_renderer.Element, new Rectangle(0, 0, width, height));
+                    _renderer.UpdateLayout();
                 }));
             }
         }
