@@ -316,19 +316,6 @@ namespace AndroidX.Core.SplashScreen
     }
 }
 
-namespace AndroidX.LocalBroadcastManager.Content
-{
-    [Register("androidx/localbroadcastmanager/content/LocalBroadcastManager", DoNotGenerateAcw = true)]
-    public sealed class LocalBroadcastManager : Java.Lang.Object
-    {
-        static LocalBroadcastManager _instance;
-
-        LocalBroadcastManager() { }
-
-        public static LocalBroadcastManager GetInstance(Context context) => _instance ??= new LocalBroadcastManager();
-    }
-}
-
 namespace AndroidX.SwipeRefreshLayout.Widget
 {
     /// <summary>Holds one child; a pull down (from the child's top) starts a refresh.</summary>
