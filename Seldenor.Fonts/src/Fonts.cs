@@ -12,7 +12,7 @@ namespace Seldenor.Fonts
         public static class XamarinForms
         {
             public const string FA5_iOS = "FontAwesome5Free-Solid";
-            public const string FA5_Android = "fa-solid-900.ttf#Font Awesome 5 Free Solid";
+            public const string FA5_Android = "Fonts/fontawesome-free-solid-5.7.2.ttf#Font Awesome 5 Free Solid";
 
             public const string Monospace_iOS = "Menlo";
             public const string Monospace_Android = "monospace";
