@@ -35,27 +35,18 @@ namespace BrineVio.Core.Views.Effects
 
             var value = (Thickness)newValue;
 
-            // A side counts only when above zero, so all-zero or negative sides take the removal
-            // branch.
+            // Removes only the first ButtonInnerPaddingEffect found; if none is present,
+            // nothing changes. A padding set before is so replaced, not kept beside the new one.
+            var effect = button.Effects.FirstOrDefault(e => e is ButtonInnerPaddingEffect);
+            if (effect != null)
+            {
+                button.Effects.Remove(effect);
+            }
+
+            // A side counts only when above zero, so all-zero or negative sides only remove.
             if (value.Left > 0d || value.Top > 0d || value.Right > 0d || value.Bottom > 0d)
             {
-                // A padding set before is replaced, not kept beside the new one.
-                var oldEffect = button.Effects.FirstOrDefault(e => e is ButtonInnerPaddingEffect);
-                if (oldEffect != null)
-                {
-                    button.Effects.Remove(oldEffect);
-                }
                 button.Effects.Add(new ButtonInnerPaddingEffect { InnerPadding = value });
-            }
-            else
-            {
-                // Removes only the first ButtonInnerPaddingEffect found; if none is present,
-                // nothing changes.
-                var effect = button.Effects.FirstOrDefault(e => e is ButtonInnerPaddingEffect);
-                if (effect != null)
-                {
-                    button.Effects.Remove(effect);
-                }
             }
         }
     }
